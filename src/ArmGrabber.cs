@@ -17,7 +17,7 @@ public class ArmGrabber : MonoBehaviour
         }
     }
 
-    void OnTriggerLeave(Collider inObject)
+    void OnTriggerExit(Collider inObject)
     {
 	    if ((currentTarget != null) && (currentTarget == inObject.transform))
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Missile that travels from an ENEMY_START node through a MID spot and a FAR spot to the
+/// Missile that travels from a HERO node through a MID spot and a FAR spot to the
 /// mothership, locking each node it moves into through the AI manager.
 /// </summary>
 public class HeroTeleportMissile : Deployable 
@@ -29,7 +29,7 @@ public class HeroTeleportMissile : Deployable
 
 
     /// <summary>
-    /// Only a start in ENEMY_START produces movement; from any other zone the coroutine ends after
+    /// Only a start in HERO produces movement; from any other zone the coroutine ends after
     /// starting the animation.
     /// </summary>
     public IEnumerator FireMissile(SpatialNode startNode)
@@ -41,8 +41,8 @@ public class HeroTeleportMissile : Deployable
         // SpatialNode must exist or this throws.
         SpatialNode mothershipNode = GameObject.Find("Mothership").GetComponent<SpatialNode>();
 
-        //IF starting in ENEMY_START
-        if(startNode.GetZone() == SpatialNode.SpatialNodeZone.ENEMY_START)
+        //IF starting in HERO
+        if(startNode.GetZone() == SpatialNode.SpatialNodeZone.HERO)
         {
             //Go to MID spaces
             SpatialNode mid1 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.MID);

@@ -267,6 +267,7 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 				{
 					GetComponent<Rigidbody>().velocity = lastForward * Mathf.Min(lastVelocity, maxSpeed);
 					pathEnded = true;
+					FollowPath = false;
 					_baseType.OnPathEnd();
 				}
 			}

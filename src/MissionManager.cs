@@ -343,7 +343,7 @@ public class MissionManager : MonoBehaviour
 		if (!mothershipDead) {
 			mothership.DestroyPorts();
 
-			PlayerPrefs.SetFloat(Singleton<MissionDetails>.Instance.encounterId + "_Scrap", mothership.GetScrap());
+			PlayerPrefs.SetInt(Singleton<MissionDetails>.Instance.encounterId + "_Scrap", (int)mothership.GetScrap());
 
 			mothershipDead = true;
 			YouLose(mothership);

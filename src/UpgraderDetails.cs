@@ -49,12 +49,12 @@ public class UpgraderDetails : MonoBehaviour {
     }
 
     /// <summary>
-    /// DUAL_LEVEL and SINGLE_LEVEL both get the full level view with stats. Any other type is shown
+    /// LEVEL_MINION and SINGLE_LEVEL both get the full level view with stats. Any other type is shown
     /// as a single-use repair.
     /// </summary>
     public void SetDetails(PortState portState, int selectedTypeIndex, int selectedLevelIndex) {
         PortState.MinionTypeDetails selectedType = portState.details[selectedTypeIndex];
-        if (selectedType.upgradeType == PortState.MinionUpgradeType.DUAL_LEVEL) {
+        if (selectedType.upgradeType == PortState.MinionUpgradeType.LEVEL_MINION) {
             DetailsForLevel(portState, selectedTypeIndex, selectedLevelIndex);
         } else if (selectedType.upgradeType == PortState.MinionUpgradeType.SINGLE_LEVEL) {
             DetailsForLevel(portState, selectedTypeIndex, selectedLevelIndex);
@@ -136,7 +136,7 @@ public class UpgraderDetails : MonoBehaviour {
             _cost.color = Color.grey;
         } else if (nextButtonLocked) {
             // If the previous button is locked, then include it in the total.
-            int prevCost = selectedDisplay.levels[selectedLevelIndex - 1].cost;
+            float prevCost = selectedDisplay.levels[selectedLevelIndex - 1].cost;
             _cost.text = (prevCost + selectedState.cost).ToString();
             _cost.color = Color.white;
         } else {

@@ -56,6 +56,7 @@ public class UpgraderTreeRepair : UpgradeTree {
             circle.typeContext = state.selectedType;
             circle.levelContext = i;
         }
+        upgradeCircles = GetComponentsInChildren<UpgraderCircle>();
         // Repositions once all circles are active.
         _grid.Reposition();
     }

@@ -1,0 +1,42 @@
+// Stand-in for the outside sound-effect generator the game's blips derive from (MsSynthesizer):
+// a component holding the effect's parameters, which Generate turns into mono samples (a
+// waveform at a sliding frequency under an attack/sustain/decay envelope). Nothing is heard; the
+// object gets the AudioSource the game plays the blip from.
+using UnityEngine;
+
+public class Synthesizer : MonoBehaviour {
+	public enum WaveType { Square, Sawtooth, Sine, Noise }
+
+	public WaveType waveType = WaveType.Square;
+	public float frequency = 440f;     // Hz at the start
+	public float frequencySlide;       // Hz per second
+	public float attack, sustain = 0.05f, decay = 0.05f; // seconds
+	public float volume = 0.5f;
+	public float[] samples;
+
+	protected void Awake() {
+		if (GetComponent<AudioSource>() == null)
+			gameObject.AddComponent<AudioSource>();
+	}
+
+	public float[] Generate(int sampleRate = 44100) {
+		int n = Mathf.CeilToInt((attack + sustain + decay) * sampleRate);
+		samples = new float[n];
+		System.Random noise = new System.Random(1);
+		double phase = 0;
+		for (int i = 0; i < n; i++) {
+			float t = (float)i / sampleRate;
+			phase += Mathf.Max(0f, frequency + frequencySlide * t) / sampleRate;
+			float p = (float)(phase - System.Math.Floor(phase)), s;
+			switch (waveType) {
+				case WaveType.Square: s = p < 0.5f ? 1f : -1f; break;
+				case WaveType.Sawtooth: s = 2f * p - 1f; break;
+				case WaveType.Sine: s = Mathf.Sin(2f * Mathf.PI * p); break;
+				default: s = (float)noise.NextDouble() * 2f - 1f; break;
+			}
+			float env = t < attack ? t / attack : t < attack + sustain ? 1f : 1f - (t - attack - sustain) / decay;
+			samples[i] = s * env * volume;
+		}
+		return samples;
+	}
+}

@@ -1,0 +1,106 @@
+// Stand-in for the Unity engine's API: Transform (hierarchy and local/world placement).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum Space { World = 0, Self = 1 }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Vector3 _lp;
+		internal Quaternion _lr = Quaternion.identity;
+		internal Vector3 _ls = Vector3.one;
+		internal Transform _parent;
+		internal readonly List<Transform> _children = new List<Transform>();
+
+		internal Transform() { }
+
+		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
+		public void SetParent(Transform p) { SetParent(p, true); }
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (p == _parent) return;
+			for (var t = p; t != null; t = t._parent) if (t == this) return;
+			Vector3 pos = position; Quaternion rot = rotation; Vector3 sc = lossyScale;
+			if (_parent != null) _parent._children.Remove(this);
+			_parent = p;
+			if (p != null) p._children.Add(this);
+			if (worldPositionStays)
+			{
+				position = pos; rotation = rot;
+				Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+				_ls = new Vector3(Div(sc.x, ps.x), Div(sc.y, ps.y), Div(sc.z, ps.z));
+			}
+			Engine.Sync(gameObject);
+		}
+		static float Div(float a, float b) { return b == 0f ? a : a / b; }
+
+		public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
+		public int childCount { get { return _children.Count; } }
+		public Transform GetChild(int index) { return _children[index]; }
+		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
+
+		// Finds a child (also inactive) by name or by a path "a/b".
+		public Transform Find(string path)
+		{
+			var t = this;
+			foreach (var part in path.Split('/'))
+			{
+				Transform next = null;
+				foreach (var c in t._children) if (c.name == part) { next = c; break; }
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+
+		public Vector3 localPosition { get { return _lp; } set { _lp = value; } }
+		public Quaternion localRotation { get { return _lr; } set { _lr = value.Normalized(); } }
+		public Vector3 localScale { get { return _ls; } set { _ls = value; } }
+		public Vector3 localEulerAngles { get { return _lr.eulerAngles; } set { _lr = Quaternion.Euler(value); } }
+
+		public Vector3 position
+		{
+			get { return _parent == null ? _lp : _parent.TransformPoint(_lp); }
+			set { _lp = _parent == null ? value : _parent.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return _parent == null ? _lr : _parent.rotation * _lr; }
+			set { _lr = (_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value).Normalized(); }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale { get { return _parent == null ? _ls : Vector3.Scale(_parent.lossyScale, _ls); } }
+
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			var v = _lp + _lr * Vector3.Scale(_ls, p);
+			return _parent == null ? v : _parent.TransformPoint(v);
+		}
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			if (_parent != null) p = _parent.InverseTransformPoint(p);
+			var v = Quaternion.Inverse(_lr) * (p - _lp);
+			return new Vector3(Div(v.x, _ls.x), Div(v.y, _ls.y), Div(v.z, _ls.z));
+		}
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+		public void Translate(Vector3 t, Space space = Space.Self) { position += space == Space.Self ? TransformDirection(t) : t; }
+		public void Rotate(Vector3 euler, Space space = Space.Self)
+		{
+			var q = Quaternion.Euler(euler);
+			if (space == Space.Self) localRotation = _lr * q; else rotation = q * rotation;
+		}
+		public void Rotate(Vector3 axis, float angle, Space space = Space.Self)
+		{
+			if (space == Space.Self) localRotation = _lr * Quaternion.AngleAxis(angle, axis);
+			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+		}
+	}
+}
