@@ -78,7 +78,7 @@ namespace UnityEngine
 			{
 				Component nc = c is Transform ? go.transform : (Component)Activator.CreateInstance(c.GetType(), true);
 				nc.gameObject = go;
-				if (!(c is Transform)) go._components.Add(nc);
+				if (!(c is Transform)) { go._components.Add(nc); if (nc is MonoBehaviour m) Engine._behaviours.Add(m); }
 				map[c] = nc;
 			}
 			var t = src.transform;
@@ -164,7 +164,7 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t)
 		{
 			if (!Alive(obj)) return;
-			Engine.QueueDestroy(obj, Time.time + t);
+			Engine.QueueDestroy(obj, Time._time + t);
 		}
 		public static void DontDestroyOnLoad(Object obj)
 		{
