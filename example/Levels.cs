@@ -110,6 +110,7 @@ public static partial class Levels
 			{
 				_uiAtlas.spriteList.Add(new UISpriteData { name = name, width = 64, height = 64 });
 			}
+			PostBattleSprites(_uiAtlas);
 		}
 		return _uiAtlas;
 	}

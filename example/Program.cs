@@ -259,21 +259,7 @@ public static class Program
 			bool go = card._play.transform.parent.GetComponent<UIButton>().enabled;
 			Console.WriteLine("card " + card.name + ": cover at " + N(card.cover.transform.eulerAngles.y) + (go ? ", GO" : string.Empty) + (card._locked.enabled ? ", locked" : string.Empty) + ", portraits" + portraits);
 		}
-		GameObject ship = GameObject.Find("Mothership");
-		if (ship != null)
-		{
-			Damagable health = ship.GetComponent<Damagable>();
-			Console.WriteLine("ship: health " + N(health.Health) + "/" + N(health.MaxHealth) + ", scrap " + N(ship.GetComponent<MothershipVehicle>().GetScrap()) + ", at " + At(ship.transform.position));
-		}
-		foreach (Port port in UnityEngine.Object.FindObjectsOfType<Port>())
-		{
-			Console.WriteLine("port " + port.portIndex + ": " + (port.portedMinion != null ? port.portedMinion.name + " ready" : "reloading"));
-		}
-		foreach (HeroVehicle hero in UnityEngine.Object.FindObjectsOfType<HeroVehicle>())
-		{
-			Damagable health = hero.GetDamagable();
-			Console.WriteLine("hero " + hero.name + ": " + (health != null ? "health " + N(health.Health) + "/" + N(health.MaxHealth) + ", " : string.Empty) + "at " + At(hero.transform.position));
-		}
+		Levels.ShowBattle();
 	}
 
 	static string PathOf(Transform t)

@@ -116,7 +116,7 @@ public class InGameMenu : MonoBehaviour
         _deathButton.gameObject.SetActive(true);
         _mainMenuButton.gameObject.SetActive(true);
         _deathScreen.text = "You Win";
-        _deathButton.GetComponent<UILabel>().text = "Play Again";
+        _deathButton.GetComponentInChildren<UILabel>().text = "Play Again";
     }
 
     public void OnLose()

@@ -219,8 +219,9 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 		{
 			float curMag = Vector3.Distance(transform.position, goToPoint.point);
 			
-			// Within 0.8 units the point counts as reached and the next segment starts.
-			if(curMag > 0.8f)
+			// Within 0.8 units, or within one physics step, the point counts as reached and the next
+			// segment starts.
+			if(curMag > Mathf.Max(0.8f, lastVelocity * Time.fixedDeltaTime))
 			{
 				Vector3 newForward = (goToPoint.point - transform.position).normalized;
 				GetComponent<Rigidbody>().velocity = lastVelocity * newForward;

@@ -356,20 +356,21 @@ public class MissionManager : MonoBehaviour
 	}
 	
 	protected virtual IEnumerator SpawnHealthAndWait(Vector3 pos) {
-		// Random.Range with ints excludes the upper bound, so 2 to 4 scrap pieces spawn.
+		// Random.Range with ints excludes the upper bound, so 2 to 4 scrap pieces spawn, and after
+		// them one health pickup.
 		int Ns = UnityEngine.Random.Range(2,5);
 		SphereCollider sc = (SphereCollider)healthSpawn.GetComponent<Collider>();
-		exSprite[] sprites = new exSprite[Ns];
-		Vector3[] randPos = new Vector3[Ns];
+		exSprite[] sprites = new exSprite[Ns + 1];
+		Vector3[] randPos = new Vector3[Ns + 1];
 		Vector3 startPos = new Vector3(pos.x, pos.y, 0f);
 		Vector3 center = sc.transform.position;
-		for (int i = 0; i < Ns; ++i) {
+		for (int i = 0; i <= Ns; ++i) {
 			// Each scrap piece flies to a random point inside the healthSpawn sphere's radius,
 			// projected onto the XY plane.
 			Vector2 rand = UnityEngine.Random.insideUnitCircle * sc.radius;
 			randPos[i] = center + new Vector3(rand.x, rand.y, 0);
 			
-			GameObject instance = (GameObject)Instantiate(scrapPrefab, startPos, UnityEngine.Quaternion.identity);
+			GameObject instance = (GameObject)Instantiate(i < Ns ? scrapPrefab : healthPrefab, startPos, UnityEngine.Quaternion.identity);
 			sprites[i] = instance.GetComponent<exSprite>();
 		}
 		float move = 0.6f;
@@ -766,9 +767,9 @@ public class MissionManager : MonoBehaviour
 
                 float lastDeploy = 0.0f;
                 float waitToDeploy = 2.3f;
-                // Starts at currentHero + 1, which skips the one hero right after the current one.
-                // Each remaining hero flies past 2.3 seconds after the one before.
-                for (int i = currentHero + 1; i < HeroList().Length; i++) {
+                // currentHero is already past the current hero, so it is the first one not yet
+                // spawned. Each remaining hero flies past 2.3 seconds after the one before.
+                for (int i = currentHero; i < HeroList().Length; i++) {
 			while (lastDeploy < waitToDeploy) {
 				lastDeploy += Time.deltaTime;
 				yield return null;
