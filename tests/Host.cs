@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Object = UnityEngine.Object;
 using UnityEngine;
 
 /// <summary>Starts the game as the host does, in a fresh data folder, and drives it through the
@@ -24,6 +25,52 @@ public sealed class Host : IDisposable {
 
 	public static T Find<T>(string path) where T : Component {
 		return Program.Find(path).GetComponent<T>();
+	}
+
+	public static MothershipVehicle Ship {
+		get { return Object.FindObjectOfType<MothershipVehicle>(); }
+	}
+
+	public static HeroVehicle Hero {
+		get { return Object.FindObjectOfType<HeroVehicle>(); }
+	}
+
+	/// <summary>Turns the storyteller's pages until the first hero is in place and the ports are on.</summary>
+	public void StartBattle() {
+		Run("wait 2");
+		for (int i = 0; i < 5 && Hero == null; i++) {
+			Run("tap StoryManager", "wait 1");
+		}
+		Run("wait 4");
+	}
+
+	/// <summary>A finger drawn from the point to the target in seven steps a frame apart.</summary>
+	public void Drag(Vector3 from, Vector3 to) {
+		string command = "drag";
+		for (int i = 0; i <= 6; i++) {
+			Vector3 p = Vector3.Lerp(from, to, i / 6f);
+			command += FormattableString.Invariant($" {p.x} {p.y}");
+		}
+		Run(command);
+	}
+
+	/// <summary>Launches every ready minion at the target.</summary>
+	public void FireAt(Vector3 target) {
+		foreach (Port port in Ship.ports) {
+			if (port.portedMinion != null) {
+				Drag(port.portedMinion.transform.position, target);
+			}
+		}
+	}
+
+	/// <summary>Fires at the current hero until it is gone; false if it still stands after the time.</summary>
+	public bool KillHero(float seconds) {
+		HeroVehicle hero = Hero;
+		for (float t = 0; t < seconds && hero; t += 0.5f) {
+			FireAt(hero.transform.position);
+			Run("wait 0.5");
+		}
+		return !hero;
 	}
 
 	public void Dispose() {

@@ -1,0 +1,60 @@
+using UnityEngine;
+using Xunit;
+
+public class PortTests {
+	static void Upgrade(int port, int type, int level) {
+		Messenger.Broadcast<int, int, int>("UpdateShipComponent", port, type, level);
+	}
+
+	[Fact]
+	public void AnUpgradeIsRefusedWithoutScrapAndChargedWithItSkippedLevelsIncluded() {
+		using (Host host = new Host("Encounter", "basic_1")) {
+			host.StartBattle();
+			string message = null;
+			Callback<string> onMessage = m => message = m;
+			Messenger.AddListener<string>("UpgraderMessage", onMessage);
+			Port port = Host.Ship.ports[1];
+
+			Upgrade(1, 1, 0);
+			Assert.Equal("Not enough scrap!", message);
+			Assert.Equal(typeof(MinionTypeBase), port.portedMinion.GetComponent<MinionTypeBase>().GetType());
+
+			Host.Ship.AddScrap(200);
+			Upgrade(1, 1, 0);
+			Assert.Equal(170f, Host.Ship.GetScrap());
+			Assert.NotNull(port.portedMinion.GetComponent<SpeedMinion>());
+			Upgrade(1, 1, 2);
+			Assert.Equal(40f, Host.Ship.GetScrap());
+			Upgrade(1, 0, 0);
+			Messenger.RemoveListener<string>("UpgraderMessage", onMessage);
+			Assert.Equal(80f, Host.Ship.GetScrap());
+			Assert.Null(port.portedMinion.GetComponent<SpeedMinion>());
+		}
+	}
+
+	[Fact]
+	public void ATwoHitMinionDiesOnItsSecondHitAndThePortReloadsAfterItsReloadTime() {
+		using (Host host = new Host("Encounter", "basic_1")) {
+			host.StartBattle();
+			Host.Ship.AddScrap(30);
+			Upgrade(0, 4, 0);
+			Port port = Host.Ship.ports[0];
+			MinionPhysicsVehicle minion = port.portedMinion;
+			host.Drag(minion.transform.position, minion.transform.position + new Vector3(0, 300, 0));
+			DamagableHitCount health = minion.GetComponent<DamagableHitCount>();
+
+			health.OnDamage(1, 0);
+			host.Run("wait 0.1");
+			Assert.Equal(1, health.hitsRemaining);
+			Assert.Equal(health.MaxHealth / 2, health.Health);
+			Assert.True(minion);
+			health.OnDamage(1, 0);
+			host.Run("wait 0.1");
+			Assert.False(minion);
+			host.Run("wait 0.8");
+			Assert.Null(port.portedMinion);
+			host.Run("wait 0.2");
+			Assert.NotNull(port.portedMinion.GetComponent<DoubleHealthMinion>());
+		}
+	}
+}
