@@ -1,7 +1,7 @@
 // The host's part of the encounter scene for the post-battle screen (EncounterLevel's
 // AddPostBattleScreens hook): the "PostEncounterPanel" under "UI Root" with the summary, the
 // upgrader (port buttons, trees, details, wireframe) and the repair page, named as the game's
-// classes find them. Every tappable object has its own name: NextHeroButton, UpgradesTab, Port1-3,
+// classes find them. Every tappable object has its own name: NextHeroButton, UpgradesTab, PortButton1-3,
 // Drone, Speed1-3, Split1-3, Shield1-3, 2Hit1-3, UpgradeButton, RepairTab, RepairButton,
 // RepairNextButton.
 using UnityEngine;
@@ -61,7 +61,7 @@ public static partial class Levels
 		UILabel[] portLabels = new UILabel[3];
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject port = ButtonObject(upgrader, "Port" + (i + 1), -300, 120 - 120 * i);
+			GameObject port = ButtonObject(upgrader, "PortButton" + (i + 1), -300, 120 - 120 * i);
 			port.AddComponent<UpgraderPortButton>().index = i;
 			Sprite(port, "Sprite", quality + "-minion-drone");
 			portLabels[i] = Label(port, "Label", "Port " + (i + 1), 0, -40);
