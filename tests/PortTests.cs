@@ -19,15 +19,15 @@ public class PortTests {
 			Assert.Equal("Not enough scrap!", message);
 			Assert.Equal(typeof(MinionTypeBase), port.portedMinion.GetComponent<MinionTypeBase>().GetType());
 
-			Host.Ship.AddScrap(200);
+			Host.Ship.AddScrap(20);
 			Upgrade(1, 1, 0);
-			Assert.Equal(170f, Host.Ship.GetScrap());
+			Assert.Equal(17f, Host.Ship.GetScrap());
 			Assert.NotNull(port.portedMinion.GetComponent<SpeedMinion>());
 			Upgrade(1, 1, 2);
-			Assert.Equal(40f, Host.Ship.GetScrap());
+			Assert.Equal(4f, Host.Ship.GetScrap());
 			Upgrade(1, 0, 0);
 			Messenger.RemoveListener<string>("UpgraderMessage", onMessage);
-			Assert.Equal(80f, Host.Ship.GetScrap());
+			Assert.Equal(8f, Host.Ship.GetScrap());
 			Assert.Null(port.portedMinion.GetComponent<SpeedMinion>());
 		}
 	}
@@ -36,7 +36,7 @@ public class PortTests {
 	public void ATwoHitMinionDiesOnItsSecondHitAndThePortReloadsAfterItsReloadTime() {
 		using (Host host = new Host("Encounter", "basic_1")) {
 			host.StartBattle();
-			Host.Ship.AddScrap(30);
+			Host.Ship.AddScrap(3);
 			Upgrade(0, 4, 0);
 			Port port = Host.Ship.ports[0];
 			MinionPhysicsVehicle minion = port.portedMinion;

@@ -30,18 +30,18 @@ public class PostBattleTests {
 	[Fact]
 	public void AnUpgradeChosenInTheUpgraderIsChargedOrRefusedWithAFadingMessage() {
 		using (Host host = AfterFirstHero()) {
-			Host.Ship.AddScrap(100 - (int)Host.Ship.GetScrap());
+			Host.Ship.AddScrap(5 - (int)Host.Ship.GetScrap());
 			host.Run("tap UpgradesTab", "tap PortButton2", "tap Speed1");
 			Assert.Equal("Speed I", Host.Find<UILabel>("Details/Title").text);
-			Assert.Equal("30", Host.Find<UILabel>("Details/Cost").text);
+			Assert.Equal("3", Host.Find<UILabel>("Details/Cost").text);
 			host.Run("tap UpgradeButton", "wait 2");
-			Assert.Equal(70f, Host.Ship.GetScrap());
+			Assert.Equal(2f, Host.Ship.GetScrap());
 			Assert.NotNull(Host.Ship.ports[1].portedMinion.GetComponent<SpeedMinion>());
 
 			host.Run("tap Speed3", "tap UpgradeButton");
 			UILabel message = Host.Find<UILabel>("Details/UpgraderMessage");
 			Assert.Equal("Not enough scrap!", message.text);
-			Assert.Equal(70f, Host.Ship.GetScrap());
+			Assert.Equal(2f, Host.Ship.GetScrap());
 			host.Run("wait 7");
 			Assert.Equal(0f, message.color.a);
 		}
@@ -52,17 +52,17 @@ public class PostBattleTests {
 		using (Host host = AfterFirstHero()) {
 			Damagable ship = Host.Ship.GetComponent<Damagable>();
 			ship.OnDamage(30, 0);
-			Host.Ship.AddScrap(100 - (int)Host.Ship.GetScrap());
+			Host.Ship.AddScrap(10 - (int)Host.Ship.GetScrap());
 			float health = ship.Health;
 			host.Run("tap UpgradesTab", "tap RepairTab");
 			Assert.Equal("Health: " + health + "/300", Host.Find<UILabel>("Repair/HealthAmount").text);
 			host.Run("tap RepairButton", "wait 0.1");
 			Assert.Equal(health + 20, ship.Health);
-			Assert.Equal(80f, Host.Ship.GetScrap());
+			Assert.Equal(9f, Host.Ship.GetScrap());
 			ship.OnHeal(300);
 			host.Run("tap RepairButton", "wait 0.1");
 			Assert.Equal("Max Health!", Host.Find<UILabel>("Repair/RepairMessage").text);
-			Assert.Equal(80f, Host.Ship.GetScrap());
+			Assert.Equal(9f, Host.Ship.GetScrap());
 		}
 	}
 
