@@ -10,7 +10,7 @@ using UnityEngine;
 public static partial class Levels
 {
 	static exAtlas _art;
-	static GameObject _explosion, _basicHero, _scrap, _health, _wreckage;
+	static GameObject _explosion, _basicHero, _shot, _scrap, _health, _wreckage;
 	static MinionPhysicsVehicle[] _minions;
 
 	public static int Layer(string name) { return LayerMask.NameToLayer(name); }
@@ -69,6 +69,7 @@ public static partial class Levels
 		AddPostBattleScreens(ui);
 		AddInGameMenu(ui);
 		AddOtherHeroes(manager);
+		AddStoryParts();
 	}
 
 	// The post-battle screens (upgrader, summary, repair), the in-game menu, and the other heroes,
@@ -76,6 +77,9 @@ public static partial class Levels
 	static partial void AddPostBattleScreens(GameObject uiRoot);
 	static partial void AddInGameMenu(GameObject uiRoot);
 	static partial void AddOtherHeroes(MissionManager manager);
+	static partial void ShowOtherHeroes();
+	static partial void AddStoryParts();
+	static partial void ShowStory();
 
 	/// <summary>Which game layers touch: minions hit the hero (Default), its projectiles, mines and
 	/// shields and the pickups (Ignore Raycast); the ship takes projectiles and mines.</summary>
@@ -140,6 +144,8 @@ public static partial class Levels
 		GameObject go = Root("Mothership", -400, 0);
 		go.layer = Layer("Mothership");
 		MothershipVehicle ship = go.AddComponent<MothershipVehicle>();
+		// The node a hero's teleport missile flies to last.
+		go.AddComponent<SpatialNode>()._zone = SpatialNode.SpatialNodeZone.MOTHERSHIP;
 		Damage<Damagable>(go, Damagable.COLLISION_TYPE.SHIP, 300, "Mothership Death");
 		go.AddComponent<BoxCollider>().size = new Vector3(200, 240, 100);
 		Art(Child(go, "Hull"), "mothership", 200, 240);
@@ -149,6 +155,8 @@ public static partial class Levels
 		{
 			GameObject p = Child(go, "Port" + (i + 1), 130, 100 - 100 * i);
 			p.transform.localRotation = Quaternion.Euler(0, 90, 0);
+			// Ignore Raycast: the heroes' beams aimed at the ship see its hull, not a port.
+			p.layer = 2;
 			BoxCollider box = p.AddComponent<BoxCollider>();
 			box.size = new Vector3(40, 40, 40);
 			box.isTrigger = true;
@@ -209,10 +217,10 @@ public static partial class Levels
 
 	/// <summary>A basic hero: body, animated sprite, and the "Cannon" facing the ship that carries
 	/// its directives and laser (a shot every smallLaserFireRate seconds), with its mine, shield and
-	/// missile.</summary>
+	/// missile. The final form and the final boss (HeroPrefabs.cs) are built the same way.</summary>
 	static GameObject BasicHero()
 	{
-		GameObject shot = Prefab("HeroLaser");
+		GameObject shot = _shot = Prefab("HeroLaser");
 		shot.layer = Layer("HeroProjectile");
 		HeroSingleShot single = shot.AddComponent<HeroSingleShot>();
 		single._shotClip = Clip("Hero Laser");
@@ -225,21 +233,69 @@ public static partial class Levels
 		shot.AddComponent<SphereCollider>().radius = 8;
 		shot.AddComponent<EffectTime>().playDuration = 5;
 		Art(shot, "laser", 16, 4);
+		return BasicHero<BasicHeroDirectives, CenterDoubleShot>("BasicHero", MinePrefab<Mine>("HeroMine"),
+			ShieldPrefab<Shield>("HeroShield", Damagable.COLLISION_TYPE.SHIP), MissilePrefab<HeroMissile>("HeroMissile", Damagable.COLLISION_TYPE.BULLET));
+	}
 
-		GameObject missile = Prefab("HeroMissile");
+	static GameObject BasicHero<TPack, TLaser>(string name, GameObject mine, GameObject shield, GameObject missile)
+		where TPack : BasicHeroDirectives where TLaser : LaserProjectile
+	{
+		HeroVehicle vehicle = HeroBody(name, "Basic", 250, 120, 100);
+		vehicle.missileProjectile = missile;
+		GameObject cannon = Child(vehicle.gameObject, "Cannon", -70, 0);
+		cannon.transform.localRotation = Quaternion.Euler(0, 180, 0);
+		vehicle.muzzlePoint = cannon;
+		TLaser laser = cannon.AddComponent<TLaser>();
+		laser._muzzlePoint = cannon.transform;
+		laser._projectilePrefab = _shot;
+		TPack pack = cannon.AddComponent<TPack>();
+		pack.minePrefab = mine;
+		pack.shieldPrefab = shield;
+		pack.missileProjectile = missile;
+		pack.projectile = _shot;
+		return vehicle.gameObject;
+	}
+
+	/// <summary>A hero's body: health, a kinematic box, and the "Sprite" with the prefix's move clips.</summary>
+	static HeroVehicle HeroBody(string name, string prefix, float health, int width, int height)
+	{
+		GameObject hero = Prefab(name);
+		HeroVehicle vehicle = hero.AddComponent<HeroVehicle>();
+		vehicle.animationPrefix = prefix;
+		vehicle.explosionPrefab = _explosion;
+		vehicle._spawnClip = Clip("Hero Spawn");
+		Damage<Damagable>(hero, Damagable.COLLISION_TYPE.SHIP, health, "Hero Death");
+		hero.AddComponent<Rigidbody>().isKinematic = true;
+		hero.AddComponent<BoxCollider>().size = new Vector3(width, height, 100);
+		exSpriteAnimation anim = Art(Child(hero, "Sprite"), prefix.ToLower() + "-hero", width, height).gameObject.AddComponent<exSpriteAnimation>();
+		foreach (string clip in new[] { "Stop", "MoveUp", "MoveDown" }) anim.AddClip(prefix + clip, 0.5f, true);
+		return vehicle;
+	}
+
+	/// <summary>A hero missile (HeroMissile, or HeroTeleportMissile) that hits as the collision type.</summary>
+	static GameObject MissilePrefab<T>(string name, Damagable.COLLISION_TYPE type) where T : Deployable
+	{
+		GameObject missile = Prefab(name);
 		missile.layer = Layer("HeroProjectile");
-		HeroMissile hm = missile.AddComponent<HeroMissile>();
-		hm._fireClip = Clip("Hero Missile");
-		hm.missileEffectPrefab = _explosion;
-		hm.missileExplosionPrefab = _explosion;
-		Damage<Damagable>(missile, Damagable.COLLISION_TYPE.BULLET, 1, "Missile Explode").outDamageAmount = 20;
+		HeroMissile hm = missile.AddComponent<T>() as HeroMissile;
+		if (hm != null)
+		{
+			hm._fireClip = Clip("Hero Missile");
+			hm.missileEffectPrefab = _explosion;
+			hm.missileExplosionPrefab = _explosion;
+		}
+		Damage<Damagable>(missile, type, 1, "Missile Explode").outDamageAmount = 20;
 		missile.AddComponent<Rigidbody>();
 		missile.AddComponent<SphereCollider>().radius = 12;
 		Art(Child(missile, "Sprite"), "missile", 24, 12).gameObject.AddComponent<MissileSprite>();
+		return missile;
+	}
 
-		GameObject mine = Prefab("HeroMine");
+	static GameObject MinePrefab<T>(string name) where T : Mine
+	{
+		GameObject mine = Prefab(name);
 		mine.layer = Layer("HeroMine");
-		Mine m = mine.AddComponent<Mine>();
+		T m = mine.AddComponent<T>();
 		m._deployClip = Clip("Mine Deploy");
 		m._DestroyClip = Clip("Mine Explode");
 		m._grabClip = Clip("Mine Grab");
@@ -247,38 +303,19 @@ public static partial class Levels
 		mine.AddComponent<Rigidbody>();
 		mine.AddComponent<SphereCollider>().radius = 15;
 		Art(Child(mine, "Sprite"), "mine", 30, 30).gameObject.AddComponent<MineSprite>();
+		return mine;
+	}
 
-		GameObject shield = Prefab("HeroShield");
+	static GameObject ShieldPrefab<T>(string name, Damagable.COLLISION_TYPE type) where T : Shield
+	{
+		GameObject shield = Prefab(name);
 		shield.layer = Layer("HeroShield");
-		shield.AddComponent<Shield>();
-		Damage<Damagable>(shield, Damagable.COLLISION_TYPE.SHIP, 100, "Shield Break");
+		shield.AddComponent<T>();
+		Damage<Damagable>(shield, type, 100, "Shield Break");
 		shield.AddComponent<Rigidbody>().isKinematic = true;
 		shield.AddComponent<BoxCollider>().size = new Vector3(20, 110, 100);
 		Art(Child(shield, "Sprite"), "shield", 20, 110);
-
-		GameObject hero = Prefab("BasicHero");
-		HeroVehicle vehicle = hero.AddComponent<HeroVehicle>();
-		vehicle.animationPrefix = "Basic";
-		vehicle.explosionPrefab = _explosion;
-		vehicle._spawnClip = Clip("Hero Spawn");
-		vehicle.missileProjectile = missile;
-		Damage<Damagable>(hero, Damagable.COLLISION_TYPE.SHIP, 250, "Hero Death");
-		hero.AddComponent<Rigidbody>().isKinematic = true;
-		hero.AddComponent<BoxCollider>().size = new Vector3(120, 100, 100);
-		exSpriteAnimation anim = Art(Child(hero, "Sprite"), "basic-hero", 120, 100).gameObject.AddComponent<exSpriteAnimation>();
-		foreach (string clip in new[] { "Stop", "MoveUp", "MoveDown" }) anim.AddClip("Basic" + clip, 0.5f, true);
-		GameObject cannon = Child(hero, "Cannon", -70, 0);
-		cannon.transform.localRotation = Quaternion.Euler(0, 180, 0);
-		vehicle.muzzlePoint = cannon;
-		CenterDoubleShot laser = cannon.AddComponent<CenterDoubleShot>();
-		laser._muzzlePoint = cannon.transform;
-		laser._projectilePrefab = shot;
-		BasicHeroDirectives pack = cannon.AddComponent<BasicHeroDirectives>();
-		pack.minePrefab = mine;
-		pack.shieldPrefab = shield;
-		pack.missileProjectile = missile;
-		pack.projectile = shot;
-		return hero;
+		return shield;
 	}
 
 	/// <summary>A minion of one type: body (collider on once launched), hit-count health, and a
@@ -299,7 +336,12 @@ public static partial class Levels
 		SphereCollider body = go.AddComponent<SphereCollider>();
 		body.radius = 16;
 		body.enabled = false;
-		Art(Child(go, "Sprite"), "nes-minion-" + name.ToLower() + "-lvl1", 32, 32).gameObject.AddComponent<MinionSprite>();
+		GameObject sprite = Art(Child(go, "Sprite"), "nes-minion-" + name.ToLower() + "-lvl1", 32, 32).gameObject;
+		sprite.AddComponent<MinionSprite>();
+		// The scientist's teleport plays these on the minions it carries.
+		exSpriteAnimation anim = sprite.AddComponent<exSpriteAnimation>();
+		anim.AddClip("MinionTeleportOut", 0.3f);
+		anim.AddClip("MinionTeleportIn", 0.3f);
 		go.AddComponent(type);
 		return minion;
 	}
@@ -391,6 +433,9 @@ public static partial class Levels
 		{
 			Console.WriteLine("hud: ship bar " + hud._mothershipHealthBar.width + ", hero bar " + (hud._heroHealthBar.enabled ? hud._heroHealthBar.width : 0) + "/" + hud._heroHealthBarBg.width);
 		}
+		ShowOtherHeroes();
+		ShowStory();
+		ShowInGameMenu();
 	}
 
 	static string Where(Vector3 p)

@@ -37,4 +37,23 @@ public static partial class Levels
 			+ ": music " + MasterAudio.PlaylistMasterVolume + ", sound " + MasterAudio.MasterVolumeLevel)));
 		return go;
 	}
+
+	/// <summary>`show`: the menu background while it shows, and the wreckage of the ship.</summary>
+	static void ShowInGameMenu()
+	{
+		GameObject background = GameObject.Find("MenuBackground");
+		if (background != null)
+		{
+			Console.WriteLine("menu background: alpha " + F(background.GetComponent<UISprite>().color.a));
+		}
+		foreach (MothershipWreckage wreckage in UnityEngine.Object.FindObjectsOfType<MothershipWreckage>())
+		{
+			string parts = string.Empty;
+			foreach (Transform part in wreckage.transform)
+			{
+				parts += " " + Where(part.position);
+			}
+			Console.WriteLine("wreckage:" + parts);
+		}
+	}
 }

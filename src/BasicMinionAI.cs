@@ -153,7 +153,7 @@ public class BasicGlitchDirectives : BasicHeroDirectives
                 GameObject instance = (GameObject)Instantiate(missileProjectile, transform.position, missileProjectile.transform.rotation);
                 instance.transform.forward = transform.forward;
                 HeroTeleportMissile hm = _aiManager.BindDeployable<HeroTeleportMissile>(instance);
-                StartCoroutine(hm.FireMissile(movenode));
+                hm.StartCoroutine(hm.FireMissile(movenode));
             }
 
             // The wait applies even when no missile was fired.
@@ -225,8 +225,8 @@ public class BasicGlitchDirectives : BasicHeroDirectives
     }
 
     /// <summary>
-    /// Chooses MID or FAR with equal odds. Staying in the same zone picks any node of that zone,
-    /// while changing zone picks from the current node's forward (MID) or backward (FAR)
+    /// Chooses MID or HERO with equal odds. Staying in the same zone picks any node of that zone,
+    /// while changing zone picks from the current node's forward (MID) or backward (HERO)
     /// neighbours. Returns null instead of retrying when the chosen node is occupied or missing,
     /// and needs _vehicle._currentNode set.
     /// </summary>
@@ -235,7 +235,7 @@ public class BasicGlitchDirectives : BasicHeroDirectives
         SpatialNode currentNode = _vehicle._currentNode;
 
         SpatialNode.SpatialNodeZone currentZone = currentNode.GetZone();
-        SpatialNode.SpatialNodeZone moveZone = Random.Range(0, 2) == 0 ? SpatialNode.SpatialNodeZone.MID : SpatialNode.SpatialNodeZone.FAR;
+        SpatialNode.SpatialNodeZone moveZone = Random.Range(0, 2) == 0 ? SpatialNode.SpatialNodeZone.MID : SpatialNode.SpatialNodeZone.HERO;
 
         if (currentZone == moveZone)
         {

@@ -5,15 +5,19 @@ public class GlitchDirectives : DirectivePack
     private bool deploying;
     private IKTest[] _ikArms;
 
+    void Start()
+    {
+        _ikArms = GetComponentsInChildren<IKTest>();
+    }
+
     /// <summary>
-    /// MOVE reports HANDLED without starting a coroutine, so PushAIDirective is not called from
-    /// this pack.
+    /// MOVE starts no move, so it reports NEXT and the manager pushes the next directive.
     /// </summary>
     public override HeroAIManager.DirectiveState handleDirective(AIDirective directive)
     {
         if (directive.action == "MOVE")
         {
-            return HeroAIManager.DirectiveState.HANDLED;
+            return HeroAIManager.DirectiveState.NEXT;
         }
 
         if (directive.action == "DEPLOY MINE")

@@ -16,6 +16,14 @@ public class GrabbyMine : Mine
         // Mothership must be in the scene at Awake, or this throws.
         mothership = GameObject.Find("Mothership").transform;
     }
+
+    public override void OnFullyDeployed()
+    {
+        base.OnFullyDeployed();
+        // In place, the mine sends out its arm to catch a minion.
+        arm.DeployArms();
+    }
+
     void Update()
     {
         if (arm.GetCapturedTarget())

@@ -361,7 +361,7 @@ public class HeroAIManager : MonoBehaviour
 
 
 	public void PushAIDirective(){
-		if(GameState.Instance._gameState == GameState.GAMESTATE.WIN || GameState.Instance._gameState == GameState.GAMESTATE.INTRO) return;
+		if(GameState.Instance._gameState == GameState.GAMESTATE.WIN || GameState.Instance._gameState == GameState.GAMESTATE.GAMEOVER || GameState.Instance._gameState == GameState.GAMESTATE.INTRO) return;
 		
 		AIDirective nextDirective = Next();
 		if(_vehicle != null) {

@@ -20,10 +20,9 @@ public class InGameMenu : MonoBehaviour
 
     void Awake()
     {
-        // GetFloat returns 0 for keys never saved, so both volumes start at zero until a slider is
-        // moved.
-        float musicVol = PlayerPrefs.GetFloat("music_volume");
-        float sfxVol = PlayerPrefs.GetFloat("sfx_volume");
+        // Volumes never saved start full.
+        float musicVol = PlayerPrefs.GetFloat("music_volume", 1f);
+        float sfxVol = PlayerPrefs.GetFloat("sfx_volume", 1f);
 
         musicVolumeGO.GetComponent<UISlider>().value = musicVol;
         soundVolumeGO.GetComponent<UISlider>().value = sfxVol;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// These empty methods replace the parent's Start and FixedUpdate-free Update, so arms and laser
-/// are not looked up here.
+/// These empty methods replace the parent's Start and FixedUpdate, so arms and laser are neither
+/// looked up nor fired here.
 /// </summary>
 public class JuggernautGlitchDirectives : JuggernautHeroDirectives
 {
@@ -11,7 +11,7 @@ public class JuggernautGlitchDirectives : JuggernautHeroDirectives
 
     }
 
-    void Update()
+    void FixedUpdate()
     {
     }
 }

@@ -527,9 +527,9 @@ public class MissionManager : MonoBehaviour
 				lastTime = Time.timeSinceLevelLoad;
                                 lastHealth = currHealth;
 
-				// The next report covers the hero spawned after this one. currentHero has already
-				// moved past the reported hero, so it is the 1-based index of the next one.
-				lastHeroId = currentHero;
+				// The next report covers the hero spawned after this one. The next hero is not spawned
+				// yet, so currentHero is the 1-based index of the reported one.
+				lastHeroId = currentHero + 1;
 				launchedMinions = 0;
 				
 				postMetrics = false;
@@ -851,10 +851,12 @@ public class MissionManager : MonoBehaviour
 	#endregion
 	IEnumerator BossSwap(GameObject oldHero, HeroVehicle hero) {
 		// The new boss form takes the old form's place and the old object is removed in the same
-		// frame.
+		// frame; a frame later, once the new form has started, the AI manager drives it.
 		currentHeroObject.transform.position = oldHero.transform.position;
 		Destroy(oldHero);
 		yield return null;
+		_manager.SetVehicle(hero);
+		hero.OnHeroReady();
 	}
 	
 	protected IEnumerator DriveOnScreen(HeroVehicle hero) {

@@ -19,7 +19,7 @@ public class MsSynthesizer : Synthesizer
 	// Update is called once per frame
 	void Update ()
 	{
-		// Polled every frame so changes apply at once; an unset key mutes.
-		audioSource.volume = PlayerPrefs.GetFloat("sfx_volume");
+		// Polled every frame so changes apply at once; an unset key is full volume.
+		audioSource.volume = PlayerPrefs.GetFloat("sfx_volume", 1f);
 	}
 }

@@ -255,11 +255,13 @@ public class ScienceHeroDirectives : DirectivePack {
 					}
 				}
 			}
-			// These flags are cleared on every pass, even when no open spot was found.
-			// UpdateCurrentNode may then receive null.
+			// These flags are cleared on every pass, even when no open spot was found. The vehicle
+			// then keeps its node.
 			isTeleporting = false;
 			isTeleportScan = false;
-			_vehicle.UpdateCurrentNode(node);
+			if(node != null){
+				_vehicle.UpdateCurrentNode(node);
+			}
 			i++;
 		}
 		_vehicle.preventMovementAnimations = false;

@@ -166,6 +166,7 @@ public class WalkthroughMissionManager : MissionManager {
 		};
 
 		if(!sawScrapMessage) {
+			sawScrapMessage = true;
 			StoryManager.Instance().SetHeroMessage("After all scrap is collected or disappears, a summary screen will display showing statistics for the last battle.|From here, you can move onto the next target or choose to upgrade your minions.", true, proceedToUpgrades);
 		} else {
 			proceedToUpgrades();

@@ -38,10 +38,17 @@ public sealed class Host : IDisposable {
 	/// <summary>Turns the storyteller's pages until the first hero is in place and the ports are on.</summary>
 	public void StartBattle() {
 		Run("wait 2");
-		for (int i = 0; i < 5 && Hero == null; i++) {
+		for (int i = 0; i < 12 && Hero == null; i++) {
 			Run("tap StoryManager", "wait 1");
 		}
 		Run("wait 4");
+	}
+
+	/// <summary>Taps through the message on show, a page a tap once its typing is done.</summary>
+	public void ReadStory() {
+		for (int i = 0; i < 40 && (GameObject.Find("StoryPanel") || GameObject.Find("TutorialStory")); i++) {
+			Run("tap StoryManager", "wait 0.1");
+		}
 	}
 
 	/// <summary>A finger drawn from the point to the target in seven steps a frame apart.</summary>

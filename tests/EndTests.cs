@@ -1,0 +1,69 @@
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using Xunit;
+
+public class EndTests {
+	[Fact]
+	public void PauseStopsTimeTheSlidersSetAndKeepTheVolumesAndRestartReloadsAtNormalSpeed() {
+		using (Host host = new Host("Encounter", "basic_1")) {
+			host.StartBattle();
+			Vector3 at = Host.Hero.transform.position;
+			host.Run("tap MenuButton", "wait 1");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(at, Host.Hero.transform.position);
+			Assert.Equal("Paused", Host.Find<UILabel>("OutcomeLabel").text);
+			Assert.True(Host.Find<UISprite>("MenuBackground").color.a > 0.5f);
+
+			host.Run("slide MusicVolume 0.4", "slide SfxVolume 0.6", "tap MenuButton", "wait 0.5");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0.4f, MasterAudio.PlaylistMasterVolume);
+			Assert.Equal(0.6f, MasterAudio.MasterVolumeLevel);
+
+			host.Run("tap MenuButton", "tap RetryButton", "wait 1");
+			Assert.Equal("Encounter", Application.loadedLevelName);
+			Assert.Equal(1f, Time.timeScale);
+			InGameMenu menu = Object.FindObjectOfType<InGameMenu>();
+			Assert.Equal(0.4f, menu.musicVolumeGO.GetComponent<UISlider>().value);
+			Assert.Equal(0.6f, menu.soundVolumeGO.GetComponent<UISlider>().value);
+		}
+	}
+
+	[Fact]
+	public void LosingBlowsUpTheShipKeepsItsScrapAndSendsTheHeroesOff() {
+		using (Host host = new Host("Encounter", "basic_1")) {
+			host.StartBattle();
+			Host.Ship.AddScrap(3);
+			Port[] ports = Host.Ship.ports;
+			Damagable ship = Host.Ship.GetComponent<Damagable>();
+			ship.OnDamage(ship.MaxHealth, 0);
+			host.Run("wait 14");
+			Assert.All(ports, p => Assert.False(p));
+			Assert.NotNull(Object.FindObjectOfType<MothershipWreckage>());
+			Assert.Equal("You Lose", Host.Find<UILabel>("OutcomeLabel").text);
+			Assert.Equal(3, PlayerPrefs.GetInt("basic_1_Scrap"));
+			Assert.All(Object.FindObjectsOfType<HeroVehicle>(), h => Assert.True(h.transform.position.x > 600f));
+
+			host.Run("tap MenuButton", "wait 0.5");
+			Assert.Equal(1f, Time.timeScale);
+			host.Run("tap Menu", "wait 1");
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void WinningTheLastHeroUnlocksTheNextEncounterPostsTheScoreAndFliesTheShipOff() {
+		using (Host host = new Host("Encounter", "basic_1")) {
+			host.StartBattle();
+			for (int i = 0; i < 3; i++) {
+				Assert.True(host.KillHero(60));
+				host.Run("wait 10", "tap NextHeroButton", "wait 6");
+			}
+			Assert.Equal("You Win", Host.Find<UILabel>("OutcomeLabel").text);
+			Assert.Equal("Play Again", Host.Find<UILabel>("RetryButton/Label").text);
+			Assert.True((bool)GameSaver.GetSaveStateByIndex(2)["enabled"]);
+			Assert.Single(host.Server.Scores["basic_1"]);
+			Assert.StartsWith("New Low Score:", Host.Find<UILabel>("NewLowScore").text);
+			Assert.True(Host.Ship.transform.position.x < -600f);
+		}
+	}
+}
