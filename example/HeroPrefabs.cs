@@ -77,11 +77,10 @@ public static partial class Levels
 		Clips(flight, -0.5f, "TeleportMissile");
 		Clips(flight, 0.3f, "TeleportMissileOut", "TeleportMissileIn");
 
-		_juggernaut = Juggernaut<JuggernautHeroDirectives>("JuggernautHero", laserMissile, turret).gameObject;
-		BasicHeroDirectives mines = Child(_juggernaut, "Mines").AddComponent<BasicHeroDirectives>();
-		mines.minePrefab = grabby;
-		mines.PrimaryDirectivePack = false;
-		_juggernautFinal = Juggernaut<JuggernautGlitchDirectives>("JuggernautHeroFinal", laserMissile, turret).gameObject;
+		_juggernaut = Juggernaut(laserMissile, turret, grabby);
+		// The glitch form: no triple shot, no arms.
+		_juggernautFinal = FacingHero("JuggernautHeroFinal", "Juggernaut").gameObject;
+		ChargeLaser(_juggernautFinal.AddComponent<JuggernautGlitchDirectives>(), laserMissile, turret);
 		Bullethell(_juggernautFinal);
 		_scientist = Scientist("ScientistHero", gravity, emp, reflect);
 		_scientistFinal = Scientist("ScientistHeroFinal", gravity, emp, reflect);
@@ -98,11 +97,10 @@ public static partial class Levels
 		science.minePrefab = gravity;
 		science.shieldPrefab = reflect;
 		science.PrimaryDirectivePack = false;
-		JuggernautGlitchDirectives jugg = Child(_finalBoss, "Charger").AddComponent<JuggernautGlitchDirectives>();
-		jugg.laserMissilePrefab = laserMissile;
-		jugg.turretMinePrefab = turret;
-		Child(_finalBoss, "Arms", -70, 0).AddComponent<ArmManager>();
-		Arm<IKTest>(_finalBoss.transform.Find("Arms").gameObject, "Arm", 0, 50, 90);
+		ChargeLaser(Child(_finalBoss, "Charger").AddComponent<JuggernautGlitchDirectives>(), laserMissile, turret);
+		GameObject arms = Child(_finalBoss, "Arms", -70, 0);
+		arms.AddComponent<ArmManager>();
+		Arm<IKTest>(arms, "Arm", 0, 50, 90);
 		GameObject split = Prefab("SplitMissile");
 		split.AddComponent<SplitMissile>();
 		_finalBoss.AddComponent<SplitShooter>().splitPrefab = split;
@@ -113,28 +111,32 @@ public static partial class Levels
 		Art(_debris.gameObject, "asteroid", 48, 48);
 	}
 
-	/// <summary>A juggernaut (or its glitch form): the charge laser from its "Muzzle", turret mines;
-	/// the full pack also fires the triple shot and works two arms.</summary>
-	static HeroVehicle Juggernaut<T>(string name, GameObject laserMissile, GameObject turret) where T : JuggernautHeroDirectives
+	/// <summary>A juggernaut: the charge laser from its "Muzzle", turret mines, the triple shot, two
+	/// arms, and a second pack (no laser of its own) that lays grabby mines on DEPLOY MINE.</summary>
+	static GameObject Juggernaut(GameObject laserMissile, GameObject turret, GameObject grabby)
 	{
-		HeroVehicle vehicle = FacingHero(name, "Juggernaut");
-		T pack = vehicle.gameObject.AddComponent<T>();
+		HeroVehicle vehicle = FacingHero("JuggernautHero", "Juggernaut");
+		ChargeLaser(vehicle.gameObject.AddComponent<JuggernautHeroDirectives>(), laserMissile, turret);
+		AngledTripleShot laser = vehicle.gameObject.AddComponent<AngledTripleShot>();
+		laser._muzzlePoint = vehicle.muzzlePoint.transform;
+		laser._projectilePrefab = _shot;
+		// Made under the turned root, the holder keeps the world's turn.
+		GameObject arms = Child(vehicle.gameObject, "Arms", 70, 0);
+		arms.AddComponent<ArmManager>();
+		Arm<IKTest>(arms, "ArmUp", 0, 45, 90);
+		Arm<IKTest>(arms, "ArmDown", 0, -45, 90);
+		BasicHeroDirectives mines = Child(vehicle.gameObject, "Mines").AddComponent<BasicHeroDirectives>();
+		mines.minePrefab = grabby;
+		mines.PrimaryDirectivePack = false;
+		return vehicle.gameObject;
+	}
+
+	static void ChargeLaser(JuggernautHeroDirectives pack, GameObject laserMissile, GameObject turret)
+	{
 		pack.laserMissilePrefab = laserMissile;
 		pack.turretMinePrefab = turret;
 		pack.chargeLaserBuildup = Clip("ChargeLaserBuildup");
 		pack.chargeLaserHitMothership = Clip("ChargeLaserHitMothership");
-		if (typeof(T) == typeof(JuggernautHeroDirectives))
-		{
-			AngledTripleShot laser = vehicle.gameObject.AddComponent<AngledTripleShot>();
-			laser._muzzlePoint = vehicle.muzzlePoint.transform;
-			laser._projectilePrefab = _shot;
-			// Made under the turned root, the holder keeps the world's turn.
-			GameObject arms = Child(vehicle.gameObject, "Arms", 70, 0);
-			arms.AddComponent<ArmManager>();
-			Arm<IKTest>(arms, "ArmUp", 0, 45, 90);
-			Arm<IKTest>(arms, "ArmDown", 0, -45, 90);
-		}
-		return vehicle;
 	}
 
 	/// <summary>A scientist: its pack (gravity mines, EMP missile, reflect shield, teleport) and the
@@ -231,14 +233,21 @@ public static partial class Levels
 		Clips(Anim(hero), -0.5f, prefix + "Stop", prefix + "MoveUp", prefix + "MoveDown");
 	}
 
-	/// <summary>What `show` adds for these heroes: the ports' state, arms, the shots in flight, the
-	/// charge laser and the minion it holds, the shields' health, the teleport missile's node, the asteroids.</summary>
+	/// <summary>What `show` adds for these heroes: the ports' state, each hero's clip, the arms, the
+	/// shots in flight, the charge laser and the minion it holds, the shields' health, the teleport
+	/// missile's node, the asteroids.</summary>
 	static partial void ShowOtherHeroes()
 	{
 		MothershipVehicle ship = UnityEngine.Object.FindObjectOfType<MothershipVehicle>();
 		if (ship != null && ship.portStatus != MothershipVehicle.PortStatus.ON)
 		{
 			Console.WriteLine("ports: " + ship.portStatus);
+		}
+		foreach (HeroVehicle hero in UnityEngine.Object.FindObjectsOfType<HeroVehicle>())
+		{
+			exSpriteAnimation anim = hero.GetAnimation();
+			exSpriteAnimClip clip = anim != null ? anim.animations.Find(c => anim.IsPlaying(c.name)) : null;
+			Console.WriteLine("hero " + hero.name + " plays " + (clip != null ? clip.name : "nothing") + (hero.effectivelyDead ? ", dead" : string.Empty));
 		}
 		foreach (IKTest arm in UnityEngine.Object.FindObjectsOfType<IKTest>())
 		{
@@ -279,10 +288,11 @@ public static partial class Levels
 		}
 		foreach (AsteroidField field in UnityEngine.Object.FindObjectsOfType<AsteroidField>())
 		{
-			int count = field.GetComponentsInChildren<Asteroid>().Length;
-			if (field.deployDebris || count > 0)
+			Asteroid[] rocks = field.GetComponentsInChildren<Asteroid>();
+			if (field.deployDebris || rocks.Length > 0)
 			{
-				Console.WriteLine("asteroids: " + count + (field.deployDebris ? ", debris on" : ", debris off"));
+				Console.WriteLine("asteroids: " + rocks.Length + (field.deployDebris ? ", debris on" : ", debris off")
+					+ (rocks.Length > 0 ? ", first at " + Where(rocks[0].transform.position) : string.Empty));
 			}
 		}
 	}
