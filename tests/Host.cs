@@ -44,6 +44,14 @@ public sealed class Host : IDisposable {
 		Run("wait 4");
 	}
 
+	/// <summary>Runs the game that long a tenth of a second at a time, looking after each step.</summary>
+	public void Watch(float seconds, Action look) {
+		for (float t = 0; t < seconds; t += 0.1f) {
+			Run("wait 0.1");
+			look();
+		}
+	}
+
 	/// <summary>Taps through the message on show, a page a tap once its typing is done.</summary>
 	public void ReadStory() {
 		for (int i = 0; i < 40 && (GameObject.Find("StoryPanel") || GameObject.Find("TutorialStory")); i++) {
