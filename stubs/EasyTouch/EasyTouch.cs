@@ -11,7 +11,6 @@
 using UnityEngine;
 
 public class Gesture {
-	public int fingerIndex;
 	public int touchCount;
 	public Vector2 startPosition, position, deltaPosition;
 	public float actionTime, deltaTime;

@@ -63,7 +63,6 @@ namespace DarkTonic.MasterAudio {
 	}
 
 	public class PlaySoundResult {
-		public bool SoundPlayed = true;
 		private readonly string _group;
 		private SoundGroupVariation _variation;
 

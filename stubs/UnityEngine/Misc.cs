@@ -69,9 +69,6 @@ namespace UnityEngine
 			File.WriteAllText(FilePath, sb.ToString());
 		}
 
-		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { Data.Remove(key); }
-		public static void DeleteAll() { Data.Clear(); }
 		public static void SetInt(string key, int value) { Data[key] = value; }
 		public static void SetFloat(string key, float value) { Data[key] = value; }
 		public static void SetString(string key, string value) { Data[key] = value ?? ""; }

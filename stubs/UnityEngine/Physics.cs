@@ -179,7 +179,6 @@ namespace UnityEngine
 			int i = string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(_names, layerName);
 			return i;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Length ? _names[layer] : ""; }
 	}
 
 	public struct Ray
@@ -188,7 +187,6 @@ namespace UnityEngine
 		public Vector3 origin;
 		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
-		public Vector3 GetPoint(float distance) { return origin + _direction * distance; }
 	}
 
 	public struct RaycastHit

@@ -11,7 +11,6 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public int cullingMask = -1;
 
 		// The enabled camera tagged "MainCamera", else the first enabled camera.
 		public static Camera main
@@ -52,10 +51,6 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 s)
 		{
 			return ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z));
-		}
-		public Ray ScreenPointToRay(Vector3 s)
-		{
-			return new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane)), transform.forward);
 		}
 	}
 

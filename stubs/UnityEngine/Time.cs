@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 		public static float time { get { return (float)_time; } }
 		public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _delta; } }
-		public static float unscaledDeltaTime { get { return _unscaledDelta; } }
 		public static float realtimeSinceStartup { get { return (float)_unscaled; } }
 		public static float timeSinceLevelLoad { get { return (float)(_time - _levelStart); } }
 		public static int frameCount { get; internal set; }

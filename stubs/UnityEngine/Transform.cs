@@ -91,7 +91,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 t, Space space = Space.Self) { position += space == Space.Self ? TransformDirection(t) : t; }
 		public void Rotate(Vector3 euler, Space space = Space.Self)
 		{
 			var q = Quaternion.Euler(euler);
