@@ -26,12 +26,13 @@ public static partial class Levels
 		TimeKeeperObject();
 
 		GameObject bg = Root("LEVEL_BG", 0, 0, 10);
-		bg.AddComponent<MeshRenderer>();
+		MeshRenderer bgRenderer = bg.AddComponent<MeshRenderer>();
 		bg.AddComponent<Background>();
 		TextureSwitcher textures = bg.AddComponent<TextureSwitcher>();
 		textures.nesTexture = new Texture2D(1024, 768) { name = "nes-bg" };
 		textures.snesTexture = new Texture2D(1024, 768) { name = "snes-bg" };
 		textures.msTexture = new Texture2D(1024, 768) { name = "ms-bg" };
+		bgRenderer.material.mainTexture = textures.nesTexture;
 
 		GameObject ui = UIRoot();
 		// The HUD sizes its hero bar by the "hero-health" sprite and shows portraits "portrait-NN".

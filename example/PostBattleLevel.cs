@@ -37,6 +37,8 @@ public static partial class Levels
 	public static void PostEncounterPanel(GameObject uiRoot)
 	{
 		GameObject panel = Child(uiRoot, "PostEncounterPanel");
+		// The summary's "dead" stamp shakes the panel.
+		panel.AddComponent<GUIShake>();
 		string quality = Singleton<ResourceManager>.Instance.GetQualityString();
 
 		// The summary page.

@@ -56,21 +56,16 @@ public static class Program
 		return server;
 	}
 
-	/// <summary>MissionDetails for an encounter of the bundle, as the main menu's GO sets them.</summary>
+	/// <summary>Chooses an encounter of the bundle's lists, as the main menu's GO does.</summary>
 	public static void SetMission(string id)
 	{
-		MissionDetails details = Singleton<MissionDetails>.Instance;
-		details.encounterId = id;
 		foreach (bool story in new bool[] { true, false })
 		{
 			foreach (IDictionary encounter in Singleton<BundleManager>.Instance.GetEncounters(story))
 			{
 				if (encounter["_id"].ToString() == id)
 				{
-					details.encounterType = (string)encounter["hero_type_id"];
-					details.encounterIndex = encounter["index"] != null ? Convert.ToInt32(encounter["index"]) : -1;
-					details.encounterOneLiner = (string)encounter["oneLiner"];
-					details.encounterStoryTeller = (string)encounter["storyTeller"];
+					MainMenuEncounterSelect.Choose(encounter);
 				}
 			}
 		}

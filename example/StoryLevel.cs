@@ -2,8 +2,8 @@
 // hook). The prologue's quality spinner (MissionManager.Switch) turns the art to snes, then nes:
 // the ship's "Hull" carries a SpriteSwitcher (atlas elements "<quality>-mothership"), the HUD's bars
 // and scrap counter carry UISwitchers (the UI atlases of each quality, registered as
-// "Atlases/<quality>" where ResourceManager loads them), and "LEVEL_BG" its TextureSwitcher. The
-// level starts with the art of the encounter's quality. The walkthrough's first target is the
+// "Atlases/<quality>" where ResourceManager loads them), and "LEVEL_BG" its TextureSwitcher; each
+// starts in the encounter's quality. The walkthrough's first target is the
 // prefab "_Walkthrough/Asteroid" (the manager adds its HeroVehicle).
 using System;
 using UnityEngine;
@@ -43,18 +43,13 @@ public static partial class Levels
 		}
 		Resources.Register("_Walkthrough/Asteroid", _walkthroughAsteroid);
 
-		string quality = Singleton<ResourceManager>.Instance.GetQualityString();
 		GameObject ship = _roots.Find(r => r.name == "Mothership");
-		SpriteSwitcher hull = ship.transform.Find("Hull").gameObject.AddComponent<SpriteSwitcher>();
-		hull.spriteName = "mothership";
-		hull.SetUp();
-		hull.OnSpriteQualityChange(quality);
+		ship.transform.Find("Hull").gameObject.AddComponent<SpriteSwitcher>().spriteName = "mothership";
 		GamePlayHUD hud = _roots.Find(r => r.name == "UI Root").GetComponentInChildren<GamePlayHUD>(true);
 		foreach (UISprite sprite in new[] { hud._heroHealthBarBg, hud._heroHealthBar, hud._mothershipHealthBar, hud.scrapCounterBackground })
 		{
-			sprite.gameObject.AddComponent<UISwitcher>().SetUp(quality);
+			sprite.gameObject.AddComponent<UISwitcher>();
 		}
-		_roots.Find(r => r.name == "LEVEL_BG").GetComponent<TextureSwitcher>().OnTextureQualityChange(quality);
 	}
 
 	/// <summary>`show`: the art's quality (hull sprite, background texture, HUD atlas) and where the

@@ -11,13 +11,14 @@ public class GlitchDirectives : DirectivePack
     }
 
     /// <summary>
-    /// MOVE starts no move, so it reports NEXT and the manager pushes the next directive.
+    /// MOVE reports HANDLED without starting a coroutine, so PushAIDirective is not called from
+    /// this pack.
     /// </summary>
     public override HeroAIManager.DirectiveState handleDirective(AIDirective directive)
     {
         if (directive.action == "MOVE")
         {
-            return HeroAIManager.DirectiveState.NEXT;
+            return HeroAIManager.DirectiveState.HANDLED;
         }
 
         if (directive.action == "DEPLOY MINE")

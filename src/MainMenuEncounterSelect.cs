@@ -57,7 +57,7 @@ public class MainMenuEncounterSelect : MonoBehaviour
 		return item;
 	}
 
-	private int IndexOf(IDictionary encounter)
+	private static int IndexOf(IDictionary encounter)
 	{
 		return encounter["index"] != null ? System.Convert.ToInt32(encounter["index"]) : -1;
 	}
@@ -66,14 +66,22 @@ public class MainMenuEncounterSelect : MonoBehaviour
 	{
 		foreach (IDictionary encounter in _encounters) {
 			if (encounter["_id"].ToString() == item.id) {
-				MissionDetails details = Singleton<MissionDetails>.Instance;
-				details.encounterId = item.id;
-				details.encounterType = item.type;
-				details.encounterIndex = IndexOf(encounter);
-				details.encounterOneLiner = (string)encounter["oneLiner"];
-				details.encounterStoryTeller = (string)encounter["storyTeller"];
+				Choose(encounter);
 				Application.LoadLevel(Singleton<LevelManager>.Instance.EncounterLevelName());
 			}
 		}
+	}
+
+	/// <summary>
+	/// Keeps the chosen encounter of the bundle's list for its level (MissionDetails).
+	/// </summary>
+	public static void Choose(IDictionary encounter)
+	{
+		MissionDetails details = Singleton<MissionDetails>.Instance;
+		details.encounterId = encounter["_id"].ToString();
+		details.encounterType = encounter["hero_type_id"].ToString();
+		details.encounterIndex = IndexOf(encounter);
+		details.encounterOneLiner = (string)encounter["oneLiner"];
+		details.encounterStoryTeller = (string)encounter["storyTeller"];
 	}
 }

@@ -48,7 +48,7 @@ public class HeroTests {
 	}
 
 	[Fact]
-	public void TheGlitchTeleportMissileFliesFromMidToFarNodesAndABossDeathSwapsInTheNextFormInPlace() {
+	public void TheGlitchTeleportMissileFliesFromAHeroNodeThroughMidAndFarNodes() {
 		using (Host host = new Host("Encounter", "glitch_1")) {
 			host.StartBattle();
 			List<string> nodes = new List<string>();
@@ -60,34 +60,22 @@ public class HeroTests {
 			});
 			Assert.StartsWith("ShieldNode", nodes[0]);
 			Assert.Contains(nodes, n => n.StartsWith("MineNode"));
-
-			// One minion at a time, until the first form is gone.
-			HeroVehicle rex = Host.Hero;
-			Vector3 at = Vector3.zero;
-			HeroVehicle next = null;
-			for (int i = 0; i < 40 && next == null; i++) {
-				Port port = System.Array.Find(Host.Ship.ports, p => p.portedMinion != null);
-				if (port != null && rex) {
-					at = rex.transform.position;
-					host.Drag(port.portedMinion.transform.position, at);
-				}
-				host.Watch(0.5f, () => next = next ?? (!rex ? Host.Hero : null));
-			}
-			Assert.Equal("Ortiz.exe", next.name);
-			Assert.Equal(at.x, next.transform.position.x, 0);
-			Assert.Empty(Object.FindObjectsOfType<Scrap>());
 		}
 	}
 
 	[Fact]
-	public void ABossBattleHeroIsBuiltFromTheFinalFormAndGoesStraightToItsNextForm() {
+	public void ABossBattleHeroIsBuiltFromTheFinalFormAndGoesStraightToItsNextFormInPlace() {
 		using (Host host = new Host("Encounter", "scientist_2")) {
 			host.StartBattle();
 			Assert.True(Host.Hero.GetAnimation().IsPlaying("ScientistBullethellStop"));
+			HeroVehicle first = Host.Hero;
+			Vector3 at = first.transform.position;
 			Assert.True(host.KillHero(20));
 			host.Run("wait 0.5");
 			Assert.Equal("Subject Zero Prime", Host.Hero.name);
+			Assert.Equal(at.x, Host.Hero.transform.position.x, 0);
 			Assert.Empty(Object.FindObjectsOfType<Health>());
+			Assert.Empty(Object.FindObjectsOfType<Scrap>());
 		}
 	}
 

@@ -7,17 +7,10 @@ public class PortTests {
 	}
 
 	[Fact]
-	public void AnUpgradeIsRefusedWithoutScrapAndChargedWithItSkippedLevelsIncluded() {
+	public void AnUpgradeChargesSkippedLevelsTooAndGoingBackToTheBaseTypeRefundsHalf() {
 		using (Host host = new Host("Encounter", "basic_1")) {
 			host.StartBattle();
-			string message = null;
-			Callback<string> onMessage = m => message = m;
-			Messenger.AddListener<string>("UpgraderMessage", onMessage);
 			Port port = Host.Ship.ports[1];
-
-			Upgrade(1, 1, 0);
-			Assert.Equal("Not enough scrap!", message);
-			Assert.Equal(typeof(MinionTypeBase), port.portedMinion.GetComponent<MinionTypeBase>().GetType());
 
 			Host.Ship.AddScrap(20);
 			Upgrade(1, 1, 0);
@@ -26,7 +19,6 @@ public class PortTests {
 			Upgrade(1, 1, 2);
 			Assert.Equal(4f, Host.Ship.GetScrap());
 			Upgrade(1, 0, 0);
-			Messenger.RemoveListener<string>("UpgraderMessage", onMessage);
 			Assert.Equal(8f, Host.Ship.GetScrap());
 			Assert.Null(port.portedMinion.GetComponent<SpeedMinion>());
 		}

@@ -2,7 +2,7 @@
 // Host hooks:
 //   UICamera.Click(GameObject go)  - a tap on go: sets UICamera.currentTouch.current = go, runs the
 //                                    onClick delegates of go's enabled UIButtons, then sends "OnClick"
-//                                    to go's components. Returns false if go is missing or inactive.
+//                                    to go's components. Returns false if go is missing, inactive or its own widget hidden.
 //   slider.value = v               - a slide (UISlider/UIProgressBar on the object): a changed value
 //                                    runs onChange with UIProgressBar.current set to that bar.
 using System.Collections.Generic;
@@ -80,7 +80,9 @@ public class UICamera : MonoBehaviour
 
 	public static bool Click(GameObject go)
 	{
-		if (go == null || !go.activeInHierarchy) return false;
+		// As NGUI's raycast, a touch passes by an object whose own widget is hidden (disabled).
+		UIWidget widget = go != null ? go.GetComponent<UIWidget>() : null;
+		if (go == null || !go.activeInHierarchy || (widget != null && !widget.enabled)) return false;
 		currentTouch.current = go;
 		foreach (UIButton b in go.GetComponents<UIButton>())
 			if (b.isEnabled) EventDelegate.Execute(b.onClick);

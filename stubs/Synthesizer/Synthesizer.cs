@@ -1,7 +1,7 @@
 // Stand-in for the outside sound-effect generator the game's blips derive from (MsSynthesizer):
 // a component holding the effect's parameters, which Generate turns into mono samples (a
-// waveform at a sliding frequency under an attack/sustain/decay envelope). Nothing is heard; the
-// object gets the AudioSource the game plays the blip from.
+// waveform at a sliding frequency under an attack/sustain/decay envelope) and hands to the
+// object's AudioSource as its clip, which the game plays. Nothing is heard.
 using UnityEngine;
 
 public class Synthesizer : MonoBehaviour {
@@ -37,6 +37,7 @@ public class Synthesizer : MonoBehaviour {
 			float env = t < attack ? t / attack : t < attack + sustain ? 1f : 1f - (t - attack - sustain) / decay;
 			samples[i] = s * env * volume;
 		}
+		GetComponent<AudioSource>().clip = new AudioClip { name = "synth", length = (float)n / sampleRate };
 		return samples;
 	}
 }

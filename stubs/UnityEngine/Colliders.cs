@@ -6,19 +6,11 @@ namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
-	[Flags]
-	public enum RigidbodyConstraints
-	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
-		FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-	}
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
 		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
 		public bool isKinematic;
-		public RigidbodyConstraints constraints;
 		Vector3 _force, _torque;
 		bool _moving;
 		Vector3 _moveTo;
@@ -59,23 +51,14 @@ namespace UnityEngine
 			}
 			if (!isKinematic)
 			{
-				velocity = Freeze((velocity + _force * (dt / mass)) * (1f / (1f + drag * dt)), (int)constraints >> 1);
+				velocity = (velocity + _force * (dt / mass)) * (1f / (1f + drag * dt));
 				angularVelocity = (angularVelocity + _torque * (dt / mass)) * (1f / (1f + angularDrag * dt));
 				if (angularVelocity.magnitude > maxAngularVelocity) angularVelocity = angularVelocity.normalized * maxAngularVelocity;
-				angularVelocity = Freeze(angularVelocity, (int)constraints >> 4);
 				transform.position += velocity * dt;
 				float w = angularVelocity.magnitude;
 				if (w > 0f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
 			}
 			_force = _torque = Vector3.zero;
-		}
-
-		static Vector3 Freeze(Vector3 v, int bits)
-		{
-			if ((bits & 1) != 0) v.x = 0f;
-			if ((bits & 2) != 0) v.y = 0f;
-			if ((bits & 4) != 0) v.z = 0f;
-			return v;
 		}
 	}
 

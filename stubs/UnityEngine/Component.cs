@@ -44,7 +44,6 @@ namespace UnityEngine
 	{
 		internal bool _started;
 
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

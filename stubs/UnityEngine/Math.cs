@@ -167,18 +167,14 @@ namespace UnityEngine
 		Vector3 _center, _extents;
 		public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
 		public Vector3 center { get { return _center; } set { _center = value; } }
-		public Vector3 extents { get { return _extents; } set { _extents = value; } }
 		public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
-		public Vector3 min { get { return _center - _extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return _center + _extents; } set { SetMinMax(min, value); } }
-		public void SetMinMax(Vector3 mn, Vector3 mx) { _extents = (mx - mn) * 0.5f; _center = mn + _extents; }
+		public Vector3 min { get { return _center - _extents; } }
+		public Vector3 max { get { return _center + _extents; } }
 		public bool Contains(Vector3 p)
 		{
 			Vector3 a = min, b = max;
 			return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
 		}
-		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 		public static bool operator ==(Bounds a, Bounds b) { return a._center == b._center && a._extents == b._extents; }
 		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Bounds b && this == b; }

@@ -195,7 +195,6 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint
@@ -210,10 +209,8 @@ namespace UnityEngine
 	{
 		public readonly Collider collider;
 		public readonly ContactPoint[] contacts;
-		public readonly Vector3 relativeVelocity;
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 
 		internal Collision(Collider self, Collider other)
 		{
@@ -222,8 +219,6 @@ namespace UnityEngine
 			Vector3 p = o.Closest(s.c), n = (s.c - p).normalized;
 			if (n == Vector3.zero) n = (s.c - o.c).normalized;
 			contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = self, otherCollider = other } };
-			Rigidbody r1 = self.attachedRigidbody, r2 = other.attachedRigidbody;
-			relativeVelocity = (r2 != null ? r2.velocity : Vector3.zero) - (r1 != null ? r1.velocity : Vector3.zero);
 		}
 	}
 }

@@ -13,8 +13,6 @@ namespace Vectrosity {
 		public Vector3[] points3;
 		public Color[] colors;
 		public float lineWidth;
-		public LineType lineType;
-		public Joins joins;
 		public GameObject vectorObject;
 		private Color _color = Color.white;
 
@@ -27,8 +25,6 @@ namespace Vectrosity {
 			this.name = name;
 			points3 = points;
 			lineWidth = width;
-			this.lineType = lineType;
-			this.joins = joins;
 			vectorObject = new GameObject(name);
 			MeshRenderer r = vectorObject.AddComponent<MeshRenderer>();
 			if (material != null)
