@@ -48,6 +48,8 @@ public class GameState : Singleton<GameState> {
 	private void OnNewHero(string heroName, int heroesLeft) {
 		if (_gameState != GAMESTATE.PAUSED) {
 			_gameState = GAMESTATE.PLAYING;
+		} else {
+			_stateBeforePause = GAMESTATE.PLAYING;
 		}
 	}
 

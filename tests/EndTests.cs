@@ -4,11 +4,11 @@ using Xunit;
 
 public class EndTests {
 	[Fact]
-	public void PauseStopsTimeTheSlidersSetAndKeepTheVolumesAndRestartReloadsAtNormalSpeed() {
+	public void PauseStopsTimeTheSlidersSetAndKeepTheVolumesAHeroThatArrivedInThePauseFightsAfterItAndRestartReloadsAtNormalSpeed() {
 		using (Host host = new Host("Encounter", "basic_1")) {
-			host.StartBattle();
+			host.Run("wait 2", "tap StoryManager", "wait 2", "tap MenuButton", "tap StoryManager", "wait 1");
 			Vector3 at = Host.Hero.transform.position;
-			host.Run("tap MenuButton", "wait 1");
+			host.Run("wait 1");
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Equal(at, Host.Hero.transform.position);
 			Assert.Equal("Paused", Host.Find<UILabel>("OutcomeLabel").text);
@@ -18,6 +18,8 @@ public class EndTests {
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(0.4f, MasterAudio.PlaylistMasterVolume);
 			Assert.Equal(0.6f, MasterAudio.MasterVolumeLevel);
+			host.Run("wait 6");
+			Assert.NotEqual(at.y, Host.Hero.transform.position.y);
 
 			host.Run("tap MenuButton", "tap RetryButton", "wait 1");
 			Assert.Equal("Encounter", Application.loadedLevelName);
