@@ -186,6 +186,7 @@ public class MothershipVehicle : Vehicle {
 
 	void OnDamage(float amt) {
         CameraShake.Instance.DoShake(amt);
+        GamePlayHUD.Instance().AddToScore(amt);
 		Messenger.Broadcast<float,float>("OnMothershipHealthChange", _damagable.Health / _damagable.MaxHealth, _damagable.MaxHealth);
 
         // Hits under 5 flash light grey, larger hits flash green. A duration of 0.01 usually lasts

@@ -53,19 +53,30 @@ public class EndTests {
 	}
 
 	[Fact]
-	public void WinningTheLastHeroUnlocksTheNextEncounterPostsTheScoreAndFliesTheShipOff() {
+	public void WinningTheLastHeroUnlocksTheNextEncounterPostsTheDamageTakenAsTheScoreAndFliesTheShipOff() {
 		using (Host host = new Host("Encounter", "basic_1")) {
-			host.StartBattle();
-			for (int i = 0; i < 3; i++) {
-				Assert.True(host.KillHero(60));
-				host.Run("wait 10", "tap NextHeroButton", "wait 6");
+			for (int battle = 0; battle < 2; battle++) {
+				host.StartBattle();
+				float taken = 0;
+				Damagable ship = Host.Ship.GetComponent<Damagable>();
+				ship.DamageCallback.Add(amount => taken += GameState.Instance.DidWin() ? 0 : amount);
+				for (int i = 0; i < 3; i++) {
+					// Heals keep the ship alive and take nothing off the score; the second battle's
+					// extra hits make its score the higher. Hits after the win are not posted.
+					ship.OnDamage(battle * 250, 0);
+					ship.OnHeal(ship.MaxHealth);
+					Assert.True(host.KillHero(60));
+					host.Run("wait 10", "tap NextHeroButton", "wait 6");
+				}
+				Assert.Equal("You Win", Host.Find<UILabel>("OutcomeLabel").text);
+				Assert.Equal("Play Again", Host.Find<UILabel>("RetryButton/Label").text);
+				Assert.True(taken > 0);
+				Assert.Equal(Mathf.RoundToInt(taken), host.Server.Scores["basic_1"][battle]);
+				Assert.Equal(battle == 0, GameObject.Find("NewLowScore") != null);
+				Assert.True(Host.Ship.transform.position.x < -600f);
+				host.Run("tap RetryButton", "wait 1");
 			}
-			Assert.Equal("You Win", Host.Find<UILabel>("OutcomeLabel").text);
-			Assert.Equal("Play Again", Host.Find<UILabel>("RetryButton/Label").text);
 			Assert.True((bool)GameSaver.GetSaveStateByIndex(2)["enabled"]);
-			Assert.Single(host.Server.Scores["basic_1"]);
-			Assert.StartsWith("New Low Score:", Host.Find<UILabel>("NewLowScore").text);
-			Assert.True(Host.Ship.transform.position.x < -600f);
 		}
 	}
 }
