@@ -3,9 +3,11 @@
 // the ship's "Hull" carries a SpriteSwitcher (atlas elements "<quality>-mothership"), the HUD's bars
 // and scrap counter carry UISwitchers (the UI atlases of each quality, registered as
 // "Atlases/<quality>" where ResourceManager loads them), and "LEVEL_BG" its TextureSwitcher; each
-// starts in the encounter's quality. The walkthrough's first target is the
-// prefab "_Walkthrough/Asteroid" (the manager adds its HeroVehicle).
+// starts in the encounter's quality. The HUD's labels carry UIFontSwitchers, which take the blank
+// font of the encounter's quality ("Fonts/<quality>") at start. The walkthrough's first target is
+// the prefab "_Walkthrough/Asteroid" (the manager adds its HeroVehicle).
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Levels
@@ -13,6 +15,7 @@ public static partial class Levels
 	static readonly string[] Qualities = { "nes", "snes", "ms" };
 	static GameObject _walkthroughAsteroid;
 	static UIAtlas[] _qualityAtlases = new UIAtlas[3];
+	static UIFont[] _qualityFonts = new UIFont[3];
 
 	static partial void AddStoryParts()
 	{
@@ -28,6 +31,11 @@ public static partial class Levels
 				}
 			}
 			Resources.Register("Atlases/" + Qualities[i], _qualityAtlases[i].gameObject);
+			if (!_qualityFonts[i])
+			{
+				_qualityFonts[i] = Prefab(Qualities[i]).AddComponent<UIFont>();
+			}
+			Resources.Register("Fonts/" + Qualities[i], _qualityFonts[i].gameObject);
 			if (_art.GetIndexByName(Qualities[i] + "-mothership") < 0)
 			{
 				_art.AddElement(Qualities[i] + "-mothership", 200, 240);
@@ -50,10 +58,19 @@ public static partial class Levels
 		{
 			sprite.gameObject.AddComponent<UISwitcher>();
 		}
+		foreach (UILabel label in HudLabels(hud))
+		{
+			label.gameObject.AddComponent<UIFontSwitcher>();
+		}
 	}
 
-	/// <summary>`show`: the art's quality (hull sprite, background texture, HUD atlas) and where the
-	/// camera is (it shakes).</summary>
+	static UILabel[] HudLabels(GamePlayHUD hud)
+	{
+		return new[] { hud._heroNameLabel, hud._heroLivesLabel, hud._heroScoreLabel, hud.scrapCounterLabel };
+	}
+
+	/// <summary>`show`: the art's quality (hull sprite, background texture, HUD atlas and fonts) and
+	/// where the camera is (it shakes).</summary>
 	static partial void ShowStory()
 	{
 		GameObject hull = GameObject.Find("Hull");
@@ -63,7 +80,9 @@ public static partial class Levels
 		{
 			exSprite sprite = hull.GetComponent<exSprite>();
 			Console.WriteLine("art: hull " + sprite.atlas.elements[sprite.index].name + ", background " + bg.GetComponent<Renderer>().material.mainTexture.name
-				+ ", hud atlas " + hud._mothershipHealthBar.atlas.name + "; camera at " + Where(Camera.main.transform.position));
+				+ ", hud atlas " + hud._mothershipHealthBar.atlas.name
+				+ ", hud font " + string.Join("/", HudLabels(hud).Select(l => l.bitmapFont ? l.bitmapFont.name : "none").Distinct())
+				+ "; camera at " + Where(Camera.main.transform.position));
 		}
 	}
 }

@@ -15,6 +15,7 @@ public class StoryModeTests {
 			Assert.InRange(Host.Ship.GetScrap(), 1f, 999f);
 			Assert.NotNull(Host.Ship.ports[0].portedMinion.GetComponent<SpeedMinion>());
 			Assert.Equal("ms-mothership", HullArt());
+			Assert.Equal("ms", Host.Find<UILabel>("HeroName").bitmapFont.name);
 
 			HeroVehicle boss = Host.Hero;
 			for (int i = 0; i < 20 && boss.GetDamagable().Health > 0.1f; i++) {
