@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -9,6 +10,10 @@ public class BattleTests {
 			host.Run("wait 2");
 			Assert.Equal("Cadet Rex", Host.Find<UILabel>("StoryTeller").text);
 			Assert.Equal("Stop right there, villain!", Host.Find<UILabel>("StoryMessage").text);
+			Assert.Equal("portrait-01", Host.Find<UISprite>("StoryPortrait").spriteName);
+			host.Run("tap StoryManager", "wait 1");
+			Assert.Equal("(Here we go.)", Host.Find<UILabel>("StoryMessage").text);
+			Assert.Equal("portrait-02", Host.Find<UISprite>("StoryPortrait").spriteName);
 			Assert.Null(Host.Hero);
 			host.StartBattle();
 			Assert.Equal("Cadet Rex", Host.Hero.name);
@@ -71,12 +76,19 @@ public class BattleTests {
 	}
 
 	[Fact]
-	public void TheBasicHerosLaserMissileAndMinesDamageTheShipAndTheHUDFollows() {
+	public void TheBasicHeroMovesLanesAndItsLaserMissileAndMinesDamageTheShipAndTheHUDFollows() {
 		using (Host host = new Host("Encounter", "basic_1")) {
 			host.StartBattle();
-			host.Run("wait 15");
 			Damagable ship = Host.Ship.GetComponent<Damagable>();
-			Assert.True(ship.Health < ship.MaxHealth);
+			List<float> hits = new List<float>();
+			ship.DamageCallback.Add(hits.Add);
+			HashSet<float> lanes = new HashSet<float>();
+			host.Watch(20, () => lanes.Add(Host.Hero.transform.position.y));
+			// The laser's small_projectile_damage, a missile's and a mine's.
+			Assert.Contains(5f, hits);
+			Assert.Contains(20f, hits);
+			Assert.Contains(100f, hits);
+			Assert.True(lanes.Count > 1);
 			Assert.Equal(Mathf.FloorToInt(300 * ship.Health / ship.MaxHealth), Host.Find<UISprite>("ShipHealthBar").width);
 			Assert.Contains(Host.Ship.damageObjects, d => d.activeSelf);
 			Assert.NotEmpty(Object.FindObjectsOfType<Shield>());
@@ -94,14 +106,18 @@ public class BattleTests {
 			host.Run("wait 0.7");
 			Scrap[] scrap = Object.FindObjectsOfType<Scrap>();
 			Assert.InRange(scrap.Length, 2, 4);
-			Assert.Single(Object.FindObjectsOfType<Health>());
-			foreach (Scrap piece in scrap) {
+			Health pickup = Object.FindObjectOfType<Health>();
+			List<float> heals = new List<float>();
+			Host.Ship.GetComponent<Damagable>().HealCallback.Add(heals.Add);
+			foreach (Component piece in new List<Component>(scrap) { pickup }) {
 				host.FireAt(piece.transform.position);
 			}
 			host.Run("wait 6");
 			Messenger.RemoveListener<MissionManager.PostBattleMessage>("OnUpgradeDialog", onDialog);
 
 			Assert.True(Host.Ship.GetScrap() > 0);
+			Assert.False(pickup);
+			Assert.Equal(new[] { 10f }, heals);
 			Assert.Equal(Host.Ship.GetScrap().ToString(), Host.Find<UILabel>("ScrapCount").text);
 			Assert.Contains(host.Server.Metrics, m => m["hero_name"] == "Cadet Rex");
 			Assert.True(dialog);

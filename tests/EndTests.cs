@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
@@ -38,9 +39,16 @@ public class EndTests {
 			Port[] ports = Host.Ship.ports;
 			Damagable ship = Host.Ship.GetComponent<Damagable>();
 			ship.OnDamage(ship.MaxHealth, 0);
-			host.Run("wait 14");
+			HashSet<EffectTime> explosions = new HashSet<EffectTime>();
+			// The ship's explosions are the ones set in front of it, at z -1.8.
+			host.Watch(4.5f, () => explosions.UnionWith(System.Array.FindAll(Object.FindObjectsOfType<EffectTime>(), e => e.transform.position.z == -1.8f)));
+			Assert.Equal(20, explosions.Count);
+			host.Run("wait 9.5");
 			Assert.All(ports, p => Assert.False(p));
-			Assert.NotNull(Object.FindObjectOfType<MothershipWreckage>());
+			Transform wreck = Object.FindObjectOfType<MothershipWreckage>().transform, part = wreck.Find("Part1");
+			float spread = Vector3.Distance(part.position, wreck.position);
+			host.Run("wait 1");
+			Assert.True(Vector3.Distance(part.position, wreck.position) > spread);
 			Assert.Equal("You Lose", Host.Find<UILabel>("OutcomeLabel").text);
 			Assert.Equal(3, PlayerPrefs.GetInt("basic_1_Scrap"));
 			Assert.All(Object.FindObjectsOfType<HeroVehicle>(), h => Assert.True(h.transform.position.x > 600f));

@@ -9,20 +9,17 @@ public class HeroTests {
 		using (Host host = new Host("Encounter", "juggernaut_1")) {
 			host.StartBattle();
 			bool charged = false, armsOut = false;
-			float shipBeforeMine = -1f, shipAfterMine = -1f;
-			Damagable ship = Host.Ship.GetComponent<Damagable>();
+			List<float> hits = new List<float>();
+			Host.Ship.GetComponent<Damagable>().DamageCallback.Add(hits.Add);
 			host.Watch(30, () => {
 				LaserMissile laser = Object.FindObjectOfType<LaserMissile>();
 				charged |= laser != null && laser.IsBusy();
 				armsOut |= System.Array.Exists(Object.FindObjectsOfType<IKTest>(), a => !a.IsRetracted());
-				if (Object.FindObjectOfType<TurretMine>() != null) {
-					shipBeforeMine = shipBeforeMine < 0 ? ship.Health : shipBeforeMine;
-					shipAfterMine = ship.Health;
-				}
 			});
 			Assert.True(charged);
 			Assert.True(armsOut);
-			Assert.True(shipAfterMine < shipBeforeMine);
+			// turret_mine_proj_damage: only a turret mine's shot deals 4.
+			Assert.Contains(4f, hits);
 		}
 	}
 
@@ -48,18 +45,22 @@ public class HeroTests {
 	}
 
 	[Fact]
-	public void TheGlitchTeleportMissileFliesFromAHeroNodeThroughMidAndFarNodes() {
+	public void TheGlitchTeleportMissileFliesFromAHeroNodeThroughMidAndFarNodesToTheShip() {
 		using (Host host = new Host("Encounter", "glitch_1")) {
 			host.StartBattle();
-			List<string> nodes = new List<string>();
-			host.Watch(6, () => {
-				HeroTeleportMissile missile = Object.FindObjectOfType<HeroTeleportMissile>();
-				if (missile && missile._node && !nodes.Contains(missile._node.name)) {
-					nodes.Add(missile._node.name);
+			List<SpatialNode.SpatialNodeZone> zones = new List<SpatialNode.SpatialNodeZone>();
+			List<float> hits = new List<float>();
+			Host.Ship.GetComponent<Damagable>().DamageCallback.Add(hits.Add);
+			HeroTeleportMissile missile = null;
+			host.Watch(8, () => {
+				missile = missile ?? Object.FindObjectOfType<HeroTeleportMissile>();
+				if (missile && missile._node && (zones.Count == 0 || zones[zones.Count - 1] != missile._node.GetZone())) {
+					zones.Add(missile._node.GetZone());
 				}
 			});
-			Assert.StartsWith("ShieldNode", nodes[0]);
-			Assert.Contains(nodes, n => n.StartsWith("MineNode"));
+			Assert.Equal(new[] { SpatialNode.SpatialNodeZone.MID, SpatialNode.SpatialNodeZone.FAR }, zones);
+			Assert.False(missile);
+			Assert.Contains(20f, hits);
 		}
 	}
 

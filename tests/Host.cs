@@ -3,6 +3,8 @@ using System.IO;
 using Object = UnityEngine.Object;
 using UnityEngine;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Starts the game as the host does, in a fresh data folder, and drives it through the
 /// host's own commands.</summary>
 public sealed class Host : IDisposable {

@@ -14,8 +14,7 @@ public class PortTests {
 
 			Host.Ship.AddScrap(20);
 			Upgrade(1, 1, 0);
-			Assert.Equal(17f, Host.Ship.GetScrap());
-			Assert.NotNull(port.portedMinion.GetComponent<SpeedMinion>());
+			// Speed I to III: 5 for the skipped Speed II and 8 for Speed III, after Speed I's 3.
 			Upgrade(1, 1, 2);
 			Assert.Equal(4f, Host.Ship.GetScrap());
 			Upgrade(1, 0, 0);

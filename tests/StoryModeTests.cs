@@ -58,7 +58,10 @@ public class StoryModeTests {
 			host.Run("wait 4.5");
 			Assert.Equal("Paltry Asteroid", Host.Hero.name);
 
-			Assert.True(host.KillHero(20) || GameObject.Find("StoryPanel"));
+			// Killed, it stays while the scrap message is read.
+			HeroVehicle asteroid = Host.Hero;
+			host.KillHero(20);
+			Assert.True(asteroid.GetDamagable().Health <= 0);
 			host.ReadStory();
 			host.Run("wait 6");
 			host.ReadStory();

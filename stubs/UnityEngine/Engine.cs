@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop: the host drives it through Engine.Frame/Run.
+// Stand-in for the Unity engine's player loop: the host drives it through Engine.Frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,11 +20,6 @@ namespace UnityEngine
 		public static Action<string> LevelLoader;
 		// When true, exceptions from game code propagate instead of being logged.
 		public static bool ThrowExceptions;
-
-		public static void Run(float seconds, float dt = 1f / 30f)
-		{
-			for (double t = 0; t < seconds - 1e-6; t += dt) Frame(dt);
-		}
 
 		public static void Frame(float dt)
 		{
