@@ -15,6 +15,16 @@ public static partial class Levels
 
 	public static int UILayer { get { return LayerMask.NameToLayer("UILayer"); } }
 
+	/// <summary>The game's own layers, as its project settings name them: 8 on, after the engine's.</summary>
+	public static void NameLayers()
+	{
+		string[] names = { "Minion", "Mothership", "HeroProjectile", "HeroMine", "HeroShield", "UILayer" };
+		for (int i = 0; i < names.Length; i++)
+		{
+			LayerMask.SetLayerName(8 + i, names[i]);
+		}
+	}
+
 	/// <summary>Engine.LevelLoader: builds the named level, then wakes its objects.</summary>
 	public static void Build(string name)
 	{

@@ -1,7 +1,7 @@
 // The host: does the engine's part for the game in ../src. It keeps the player's data in a fresh
 // folder under the system temp folder with the shipped sample bundle in it, starts the server
-// stand-in, builds levels by name (Levels.cs), runs the frame loop on simulated time (30 frames a
-// second) and reads one command a line from standard input:
+// stand-in, names the game's layers and builds levels by name (Levels.cs), runs the frame loop on
+// simulated time (30 frames a second) and reads one command a line from standard input:
 //   wait <seconds>            runs the game that long
 //   tap <object>              an NGUI click on the active object ("a/b" is child b of an object a)
 //   drag <x> <y> <x> <y> ...  one finger through the points (world units), a frame apart, through
@@ -37,8 +37,8 @@ public static class Program
 		server.Stop();
 	}
 
-	/// <summary>A fresh player data folder with the sample bundle in it, the server stand-in, and the
-	/// level builder; the engine starts empty.</summary>
+	/// <summary>A fresh player data folder with the sample bundle in it, the server stand-in, the
+	/// game's layer names and the level builder; the engine starts empty.</summary>
 	public static Server.GameServer Start(string data)
 	{
 		Engine.Reset();
@@ -52,6 +52,7 @@ public static class Program
 		PlayerPrefs.SetInt("latestBundle", 1);
 		Server.GameServer server = new Server.GameServer();
 		MissionManager.BaseUrl = server.Url;
+		Levels.NameLayers();
 		Engine.LevelLoader = Levels.Build;
 		return server;
 	}

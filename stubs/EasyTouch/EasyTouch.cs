@@ -2,8 +2,7 @@
 // Host hooks (all do nothing while EasyTouch.instance.enable is false):
 //   EasyTouch.TouchDown(world)  starts the touch and finds its pick object;
 //   EasyTouch.TouchMove(world)  raises On_DragStart on the first move, then On_Drag;
-//   EasyTouch.TouchUp()         raises On_DragEnd if the touch moved;
-//   EasyTouch.Drag(dt, points)  does the three in turn, running Engine.Frame(dt) between points.
+//   EasyTouch.TouchUp()         raises On_DragEnd if the touch moved.
 // The pick object is the first collider hit by a ray from the camera through the touch point along
 // +z (Physics.Raycast), else one overlapping the point (Physics.OverlapSphere); the UILayer is
 // left out. It stays the drag's pick object until the touch ends. Gesture positions are screen
@@ -74,16 +73,6 @@ public class EasyTouch : MonoBehaviour {
 			return;
 		g.deltaPosition = Vector2.zero;
 		if (_dragging && On_DragEnd != null) On_DragEnd(g);
-	}
-
-	public static void Drag(float dt, params Vector2[] worldPoints) {
-		TouchDown(worldPoints[0]);
-		for (int i = 1; i < worldPoints.Length; i++) {
-			Engine.Frame(dt);
-			TouchMove(worldPoints[i]);
-		}
-		Engine.Frame(dt);
-		TouchUp();
 	}
 
 	static void Move(Vector2 world) {

@@ -47,15 +47,6 @@ public class EventDelegate
 		if (list != null && del != null && !list.Contains(del)) list.Add(del);
 		return del;
 	}
-
-	public static EventDelegate Set(List<EventDelegate> list, Callback call) { return Set(list, new EventDelegate(call)); }
-
-	public static EventDelegate Set(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return del;
-		list.Clear();
-		return Add(list, del);
-	}
 }
 
 public class UICamera : MonoBehaviour

@@ -1,10 +1,11 @@
 // Stand-in for the NGUI UI add-on: widgets (UIRect, UIWidget, UIBasicSprite, UISprite, UILabel,
-// UITexture, UIPanel). They keep their values; there is no renderer, so nothing is drawn.
+// UIPanel). They keep their values; there is no renderer, so nothing is drawn. Enums hold only the
+// values in use, each at its usual number.
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
-	public enum AnchorUpdate { OnEnable, OnUpdate, OnStart }
+	public enum AnchorUpdate { OnUpdate = 1 }
 
 	[System.Serializable]
 	public class AnchorPoint
@@ -45,8 +46,8 @@ public class UIWidget : UIRect
 
 public class UIBasicSprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+	public enum Type { Simple, Filled = 3 }
+	public enum FillDirection { Vertical = 1, Radial360 = 4 }
 
 	public Type type = Type.Simple;
 	public FillDirection fillDirection = FillDirection.Radial360;
@@ -66,11 +67,6 @@ public class UISprite : UIBasicSprite
 		get { return atlas != null ? atlas.spriteMaterial : null; }
 		set { }
 	}
-}
-
-public class UITexture : UIBasicSprite
-{
-	public Texture mainTexture;
 }
 
 public class UILabel : UIWidget

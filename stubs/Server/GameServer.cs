@@ -17,20 +17,16 @@ namespace Server
 	{
 		public readonly Dictionary<string, List<long>> Scores = new Dictionary<string, List<long>>();
 		public readonly List<Dictionary<string, string>> Metrics = new List<Dictionary<string, string>>();
-		public Action<string> Log = Console.WriteLine;
 		public string Url { get; private set; }
 
 		private HttpListener _listener;
 
-		public GameServer(int port = 0)
+		public GameServer()
 		{
-			if (port == 0)
-			{
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				port = ((IPEndPoint)free.LocalEndpoint).Port;
-				free.Stop();
-			}
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
 			Url = "http://127.0.0.1:" + port;
 			_listener = new HttpListener();
 			_listener.Prefixes.Add(Url + "/");
@@ -72,6 +68,11 @@ namespace Server
 			ctx.Response.ContentLength64 = bytes.Length;
 			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			ctx.Response.Close();
+		}
+
+		private static void Log(string line)
+		{
+			Console.WriteLine(line);
 		}
 
 		private string Handle(string method, string path, Dictionary<string, string> form)

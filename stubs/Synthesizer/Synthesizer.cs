@@ -5,14 +5,13 @@
 using UnityEngine;
 
 public class Synthesizer : MonoBehaviour {
-	public enum WaveType { Square, Sawtooth, Sine, Noise }
+	public enum WaveType { Square, Sawtooth, Sine }
 
 	public WaveType waveType = WaveType.Square;
 	public float frequency = 440f;     // Hz at the start
 	public float frequencySlide;       // Hz per second
 	public float attack, sustain = 0.05f, decay = 0.05f; // seconds
 	public float volume = 0.5f;
-	public float[] samples;
 
 	protected void Awake() {
 		if (GetComponent<AudioSource>() == null)
@@ -21,8 +20,7 @@ public class Synthesizer : MonoBehaviour {
 
 	public float[] Generate(int sampleRate = 44100) {
 		int n = Mathf.CeilToInt((attack + sustain + decay) * sampleRate);
-		samples = new float[n];
-		System.Random noise = new System.Random(1);
+		float[] samples = new float[n];
 		double phase = 0;
 		for (int i = 0; i < n; i++) {
 			float t = (float)i / sampleRate;
@@ -31,8 +29,7 @@ public class Synthesizer : MonoBehaviour {
 			switch (waveType) {
 				case WaveType.Square: s = p < 0.5f ? 1f : -1f; break;
 				case WaveType.Sawtooth: s = 2f * p - 1f; break;
-				case WaveType.Sine: s = Mathf.Sin(2f * Mathf.PI * p); break;
-				default: s = (float)noise.NextDouble() * 2f - 1f; break;
+				default: s = Mathf.Sin(2f * Mathf.PI * p); break;
 			}
 			float env = t < attack ? t / attack : t < attack + sustain ? 1f : 1f - (t - attack - sustain) / decay;
 			samples[i] = s * env * volume;

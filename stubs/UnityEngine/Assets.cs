@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -38,11 +37,7 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		readonly string _text;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { _text = text; }
-		public string text { get { return _text; } }
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(_text); } }
+		public string text { get; } = "";
 	}
 
 	public class WWW : IEnumerator
@@ -50,7 +45,6 @@ namespace UnityEngine
 		static readonly HttpClient _http = new HttpClient();
 		readonly Task _task;
 		byte[] _bytes;
-		string _error;
 
 		public readonly string url;
 		public WWW(string url)
@@ -59,7 +53,7 @@ namespace UnityEngine
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				try { _bytes = File.ReadAllBytes(new Uri(url).LocalPath); }
-				catch (Exception e) { _error = e.Message; }
+				catch (Exception) { }
 			}
 			else _task = Fetch();
 		}
@@ -69,18 +63,13 @@ namespace UnityEngine
 			try
 			{
 				using (var r = await _http.GetAsync(url))
-				{
 					_bytes = await r.Content.ReadAsByteArrayAsync();
-					if (!r.IsSuccessStatusCode) _error = (int)r.StatusCode + " " + r.ReasonPhrase;
-				}
 			}
-			catch (Exception e) { _error = e.Message; }
+			catch (Exception) { }
 		}
 
 		public bool isDone { get { return _task == null || _task.IsCompleted; } }
-		public string error { get { return isDone ? _error : null; } }
 		public byte[] bytes { get { return isDone && _bytes != null ? _bytes : new byte[0]; } }
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
 		// Data that is not an image gives an 8x8 texture.
 		public void LoadImageIntoTexture(Texture2D tex)

@@ -15,7 +15,6 @@ namespace UnityEngine
 		bool _moving;
 		Vector3 _moveTo;
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		// Applied at the next physics step.
 		public void MovePosition(Vector3 position) { _moveTo = position; _moving = true; }
 

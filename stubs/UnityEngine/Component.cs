@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's API: Component, Behaviour, MonoBehaviour and coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -11,21 +10,14 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public bool CompareTag(string t) { return gameObject.tag == t; }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
 	}
 
 	public class Behaviour : Component
@@ -44,9 +36,7 @@ namespace UnityEngine
 	{
 		internal bool _started;
 
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			var r = Engine.Invoke(this, methodName, value, out bool found) as IEnumerator;
@@ -67,8 +57,6 @@ namespace UnityEngine
 			return c;
 		}
 		public void StopCoroutine(string methodName) { foreach (var c in Engine._coroutines) if (c._owner == this && c._method == methodName) c._done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine._coroutines) if (c._owner == this && c._routine == routine) c._done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine._owner == this) routine._done = true; }
 		public void StopAllCoroutines() { foreach (var c in Engine._coroutines) if (c._owner == this) c._done = true; }
 	}
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) : this(name, true)
 		{
 			foreach (var t in components) AddComponent(t);
@@ -34,14 +33,12 @@ namespace UnityEngine
 		{
 			get { var p = _transform._parent; return _activeSelf && !_destroyed && (p == null ? !_asset : p.gameObject.activeInHierarchy); }
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value)
 		{
 			if (_activeSelf == value || _destroyed) return;
 			_activeSelf = value;
 			Engine.Sync(this);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 		internal static void Activate(GameObject go) { Engine.Sync(go); }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -56,14 +53,12 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { foreach (var c in _components) if (c is T t && !c._destroyed) return t; return default(T); }
-		public Component GetComponent(Type type) { foreach (var c in _components) if (type.IsInstanceOfType(c) && !c._destroyed) return c; return null; }
 		public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in _components) if (c is T t && !c._destroyed) l.Add(t); return l.ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive, true), c => (T)(object)c); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive, true); }
 		Component[] GetComponentsInChildren(Type type, bool includeInactive, bool deep)
 		{
 			var l = new List<Component>();

@@ -9,11 +9,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
 	}
@@ -88,7 +85,6 @@ namespace UnityEngine
 		}
 		public static Object Load(string path) { return _registry.TryGetValue(path, out var o) && o ? o : null; }
 		public static Object Load(string path, Type type) { var o = Load(path); return o != null && type.IsInstanceOfType(o) ? o : null; }
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	}
 
 	public static class Screen

@@ -38,15 +38,7 @@ namespace UnityEngine
 		{
 			return (T)Clone(original, t => { t.position = position; t.rotation = rotation; });
 		}
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Clone(original, t => t.SetParent(parent, false));
-		}
 		public static Object Instantiate(Object original) { return Clone(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Clone(original, t => { t.position = position; t.rotation = rotation; });
-		}
 
 		static Object Clone(Object original, Action<Transform> place)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's API: Physics (step, contact messages, queries), layers, rays and hits.
+// Stand-in for the Unity engine's API: Physics (step, contact messages, queries), layers and hits.
 // 3D math; the game lives in the x/y plane.
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,8 @@ namespace UnityEngine
 {
 	public static partial class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
+		// Every layer but Ignore Raycast (2).
+		public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0;
 
 		static readonly int[] _layerHits = NewLayerTable();
 		static readonly HashSet<Pair> _ignored = new HashSet<Pair>();
@@ -126,10 +127,6 @@ namespace UnityEngine
 					l.Add(new RaycastHit { point = origin + dir * d, normal = n, distance = d, collider = b.col });
 			return l.ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -142,10 +139,6 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return RaycastAll(origin, direction, maxDistance, layerMask).Length > 0;
-		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 		}
 
 		// An unordered pair of colliders, compared by reference (destroyed objects equal null).
@@ -164,15 +157,15 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		// The layer names the game uses; 0-7 are the engine's own.
-		static readonly string[] _names = {
-			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-			"Minion", "Mothership", "HeroProjectile", "HeroMine", "HeroShield", "UILayer" };
+		// The 32 layers' names, as a project's settings give them; none until the host names them.
+		static readonly string[] _names = new string[32];
 
 		int _mask;
-		public int value { get { return _mask; } set { _mask = value; } }
 		public static implicit operator int(LayerMask mask) { return mask._mask; }
 		public static implicit operator LayerMask(int mask) { return new LayerMask { _mask = mask }; }
+
+		// Host hook: names a layer (0-31).
+		public static void SetLayerName(int layer, string layerName) { _names[layer] = layerName; }
 
 		public static int NameToLayer(string layerName)
 		{
@@ -181,20 +174,11 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Ray
-	{
-		Vector3 _direction;
-		public Vector3 origin;
-		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
-	}
-
 	public struct RaycastHit
 	{
 		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct ContactPoint

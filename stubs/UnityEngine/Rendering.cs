@@ -8,8 +8,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		static Camera _main;
-		public bool orthographic = true;
-		public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float orthographicSize = 5f, farClipPlane = 1000f;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 
 		// The enabled camera tagged "MainCamera", else the first enabled camera.
@@ -56,7 +55,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material sharedMaterial;
 		int _ownedBy;
 
@@ -94,7 +92,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Properties by name: colours, floats, textures and texture offsets ("<name>_ST").
+	// Properties by name: colours, textures and texture offsets ("<name>_ST").
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> _props;
@@ -109,8 +107,6 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public void SetColor(string name, Color value) { _props[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
-		public void SetFloat(string name, float value) { _props[name] = value; }
-		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetTexture(string name, Texture value) { _props[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 value) { _props[name + "_ST"] = value; }
@@ -194,8 +190,6 @@ namespace UnityEngine
 			_start = Time.time;
 			_end = loop ? float.PositiveInfinity : _start + duration;
 		}
-		public void Stop() { if (isPlaying) _end = Time.time; }
-		public void Clear() { _particles = new Particle[0]; if (!isPlaying) _start = float.NaN; }
 		public int GetParticles(Particle[] particles)
 		{
 			int n = Math.Min(particles.Length, _particles.Length);

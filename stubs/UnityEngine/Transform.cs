@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World = 0, Self = 1 }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Vector3 _lp;
@@ -17,7 +15,6 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == _parent) return;
@@ -90,16 +87,5 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public void Rotate(Vector3 euler, Space space = Space.Self)
-		{
-			var q = Quaternion.Euler(euler);
-			if (space == Space.Self) localRotation = _lr * q; else rotation = q * rotation;
-		}
-		public void Rotate(Vector3 axis, float angle, Space space = Space.Self)
-		{
-			if (space == Space.Self) localRotation = _lr * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
 	}
 }

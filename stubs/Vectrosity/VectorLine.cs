@@ -1,4 +1,4 @@
-// Stand-in for the Vectrosity line library: a line keeps its points, colours, width and a
+// Stand-in for the Vectrosity line library: a line keeps its points, colour, width and a
 // vectorObject (a GameObject with a Renderer holding the line material); nothing is drawn.
 // MakeSpline fills the points with a Catmull-Rom curve; GetLength and GetPoint3D01 measure the
 // polyline by arc length.
@@ -6,12 +6,10 @@ using UnityEngine;
 
 namespace Vectrosity {
 	public enum LineType { Continuous, Discrete }
-	public enum Joins { None, Fill, Weld }
+	public enum Joins { None, Weld = 2 }
 
 	public class VectorLine {
-		public string name;
 		public Vector3[] points3;
-		public Color[] colors;
 		public float lineWidth;
 		public GameObject vectorObject;
 		private Color _color = Color.white;
@@ -22,7 +20,6 @@ namespace Vectrosity {
 		}
 
 		public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType = LineType.Discrete, Joins joins = Joins.None) {
-			this.name = name;
 			points3 = points;
 			lineWidth = width;
 			vectorObject = new GameObject(name);
@@ -40,12 +37,10 @@ namespace Vectrosity {
 
 		public void SetColor(Color c) {
 			_color = c;
-			colors = null;
 		}
 
-		// One colour per segment; the line's colour becomes the first.
+		// One colour per segment; the line keeps the first as its colour.
 		public void SetColors(Color[] segmentColors) {
-			colors = segmentColors;
 			if (segmentColors.Length > 0)
 				_color = segmentColors[0];
 		}

@@ -28,10 +28,6 @@ public class exSpriteAnimation : MonoBehaviour {
 			Debug.LogWarning("exSpriteAnimation: no clip " + name + " on " + gameObject.name);
 	}
 
-	public void Stop() {
-		_current = null;
-	}
-
 	public bool IsPlaying(string name = "") {
 		return _current != null && (string.IsNullOrEmpty(name) || _current.name == name);
 	}
