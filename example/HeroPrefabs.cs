@@ -139,17 +139,12 @@ public static partial class Levels
 		pack.chargeLaserHitMothership = Clip("ChargeLaserHitMothership");
 	}
 
-	/// <summary>A scientist: its pack (gravity mines, EMP missile, reflect shield, teleport) and the
-	/// energy beam from its "Muzzle" (after the pack, whose Start hands the beam its target).</summary>
+	/// <summary>A scientist: the energy beam from its "Muzzle" (started before the pack, whose Start
+	/// hands the beam its target) and its pack (gravity mines, EMP missile, reflect shield, teleport).</summary>
 	static GameObject Scientist(string name, GameObject gravity, GameObject emp, GameObject reflect)
 	{
 		HeroVehicle vehicle = FacingHero(name, "Scientist");
 		Clips(Anim(vehicle.gameObject), 0.3f, "ScientistTeleportOut", "ScientistTeleportIn");
-		ScienceHeroDirectives pack = vehicle.gameObject.AddComponent<ScienceHeroDirectives>();
-		pack.minePrefab = gravity;
-		pack.missileProjectile = emp;
-		pack.shieldPrefab = reflect;
-		pack.projectile = _shot;
 		TargetedEnergyShot beam = vehicle.gameObject.AddComponent<TargetedEnergyShot>();
 		beam._muzzlePoint = vehicle.muzzlePoint.transform;
 		beam.hitLayers = 1 << Layer("Minion");
@@ -157,6 +152,11 @@ public static partial class Levels
 		beam.laserTracerMat = new Material(Shader.Find("EnergyTracer"));
 		beam.muzzleFlash = Effect("MuzzleFlash");
 		beam.mothershipImpactPrefab = beam.minionImpactPrefab = Effect("BeamImpact");
+		ScienceHeroDirectives pack = vehicle.gameObject.AddComponent<ScienceHeroDirectives>();
+		pack.minePrefab = gravity;
+		pack.missileProjectile = emp;
+		pack.shieldPrefab = reflect;
+		pack.projectile = _shot;
 		return vehicle.gameObject;
 	}
 

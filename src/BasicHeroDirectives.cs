@@ -228,8 +228,9 @@ public class BasicHeroDirectives : DirectivePack
 
             yield return StartCoroutine(MoveToLaneProper(movenode, moveTime));
 
-            // Without a mothership no missile is spawned, but the wait and the push still happen.
-            if (_vehicle != null && _mothership != null) 
+            // Without a mothership or a free far node no missile is spawned, but the wait and the
+            // push still happen.
+            if (_vehicle != null && _mothership != null && minenode != null) 
             {
                 Vector3[] path = new Vector3[]
                 {

@@ -57,6 +57,11 @@ public class DirectivePack : MonoBehaviour
                 yield return null;
             }
 
+            // A vehicle destroyed during the move takes no node.
+            if (_vehicle == null)
+            {
+                yield break;
+            }
             _vehicle.UpdateCurrentNode(node);
             node._object = _vehicle;
             _vehicle.moveDirection = 0f;

@@ -52,8 +52,9 @@ public class Gravity : MonoBehaviour
         if (gravityType == GRAVITY_TYPE.FOLLOW)
             return;
 
-        if (target == null)
+        if (target == c.transform)
         {
+            target = null;
             MasterAudio.PauseSoundGroup(_mine._grabClip.name);
         }
     }

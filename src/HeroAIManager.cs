@@ -378,17 +378,16 @@ public class HeroAIManager : MonoBehaviour
 		if(_vehicle != null){
 			aiList = new AIDirective[_vehicle._config.directives.Length];
 			for(int i = 0; i < aiList.Length; i++){
-				// Each entry reads "ACTION|number". The number is parsed with float.Parse, so a
-				// missing '|' or a bad number throws here.
+				// Each entry reads "ACTION|number", the number with a dot whatever the system's
+				// language. It is parsed with float.Parse, so a missing '|' or a bad number throws here.
 				string[] data = _vehicle._config.directives[i].Split(new char[] { '|' } );
-				aiList[i] = new AIDirective(data[0].Trim(), float.Parse(data[1]));
+				aiList[i] = new AIDirective(data[0].Trim(), float.Parse(data[1], System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 	}
 
 	/// <summary>
-	/// Returns the index of a free shield slot, or 0 when all are full. That 0 cannot be told apart
-	/// from slot 0 being free.
+	/// Returns the index of a free shield slot, or -1 when all are full (GetMidNode gives null for it).
 	/// </summary>
 	public int FindSpotForShield2(){
 
@@ -404,9 +403,12 @@ public class HeroAIManager : MonoBehaviour
 			}
 			nodeTries++;
 		}while(nodeTries != randomStart);
-		return 0;
+		return -1;
 	}
 
+	/// <summary>
+	/// Returns the index of a free far slot, or -1 when all are full (GetFarNode gives null for it).
+	/// </summary>
 	public int FindSpotForMine2(){
 		
 		int randomStart = Random.Range(0, mineManager.Length);
@@ -421,7 +423,7 @@ public class HeroAIManager : MonoBehaviour
 			}
 			nodeTries++;
 		}while(nodeTries != randomStart);
-		return 0;
+		return -1;
 	}
 
 	/// <summary>

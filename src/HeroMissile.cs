@@ -109,6 +109,8 @@ public class HeroMissile : Deployable
                 }
                 MasterAudio.PlaySound(_damagable._destroySound.name);
                 Destroy(gameObject);
+                // The destroy waits for the frame's end; later fixed steps must not explode it again.
+                enabled = false;
             }
         }
 

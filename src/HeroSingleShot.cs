@@ -52,6 +52,8 @@ public class HeroSingleShot : LaserProjectile
                 instance.transform.up = transform.forward;
             }
             Destroy(gameObject);
+            // The destroy waits for the frame's end; Update must not blow the shot up again.
+            enabled = false;
         }
 
     }

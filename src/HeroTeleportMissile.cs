@@ -46,6 +46,9 @@ public class HeroTeleportMissile : Deployable
         {
             //Go to MID spaces
             SpatialNode mid1 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.MID);
+            // With no MID spot free the missile teleports out from its start node.
+            if(mid1 == null)
+                mid1 = startNode;
             yield return StartCoroutine (MoveFromTo(startNode, mid1));
 
             // A null second pick means no other MID spot was free, so the missile teleports out
@@ -58,6 +61,9 @@ public class HeroTeleportMissile : Deployable
 
             //Teleport to Far
             SpatialNode far1 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.FAR);
+            // With no FAR spot free it teleports straight at the mothership.
+            if(far1 == null)
+                far1 = mothershipNode;
             yield return StartCoroutine (AnimateTeleport(mid2, far1));
             // Runs after the teleport has placed the missile on mid2, so the lerp starts from its
             // actual position.

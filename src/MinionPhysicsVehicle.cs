@@ -357,7 +357,6 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 				{
 					// Damage to minions without a hit count scales in steps of 50 per hitCount.
 					other.OnDamage(50 * (thisDamagable).hitCount, gameObject.layer);
-					other.OnDamage(50 * (thisDamagable).hitCount, gameObject.layer);
 				}
 			}
 			else if(other.collisionType == Damagable.COLLISION_TYPE.SMALL_LASER)
@@ -372,7 +371,6 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 				// Hit-count targets take raw hitCount. Other targets take 50 × damageMultiplier.
 				if(other.IsHitCount())
 				{
-					other.OnDamage(thisDamagable.hitCount, gameObject.layer);
 					other.OnDamage(thisDamagable.hitCount, gameObject.layer);
 				}
 				else

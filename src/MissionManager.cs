@@ -195,7 +195,7 @@ public class MissionManager : MonoBehaviour
 			for (int j = 0; j < directives.Count; ++j) {
 				IDictionary directive = (IDictionary)directives[j];
 				var action = directive["action"].ToString();
-				var waitAfter = directive["waitAfter"].ToString();
+				var waitAfter = System.Convert.ToString(directive["waitAfter"], System.Globalization.CultureInfo.InvariantCulture);
 				strings[j] = action + " | " + waitAfter;
 			}
 			

@@ -143,9 +143,9 @@ public class MothershipVehicle : Vehicle {
 	}
 
 	public void DestroyPorts() {
-        GameObject.Destroy(ports[0]);
-        GameObject.Destroy(ports[1]);
-        GameObject.Destroy(ports[2]);
+        GameObject.Destroy(ports[0].gameObject);
+        GameObject.Destroy(ports[1].gameObject);
+        GameObject.Destroy(ports[2].gameObject);
 	}
 
     private void ConstructDamagePanels() {

@@ -255,15 +255,15 @@ public class ScienceHeroDirectives : DirectivePack {
 					}
 				}
 			}
-			// These flags are cleared on every pass, even when no open spot was found. The vehicle
-			// then keeps its node.
-			isTeleporting = false;
-			isTeleportScan = false;
+			// With no open spot found the vehicle keeps its node.
 			if(node != null){
 				_vehicle.UpdateCurrentNode(node);
 			}
 			i++;
 		}
+		// Cleared once every jump is done, so no other directive starts a move in between.
+		isTeleporting = false;
+		isTeleportScan = false;
 		_vehicle.preventMovementAnimations = false;
 
 

@@ -25,8 +25,6 @@ public class TargetedEnergyShot : TargetedShot
     {
         if (_target != null)
         {
-            // Read once at Start, so a target set later leaves _damagable null and the final
-            // OnDamage throws.
             _damagable = _target.GetComponent<Damagable>();
         }
     }
@@ -38,8 +36,9 @@ public class TargetedEnergyShot : TargetedShot
             shot = new VectorLine("phaser", new Vector3[] { transform.position, transform.position }, laserMat, 10f);
         }
 
-        // Only one beam at a time; Fire returns false until the tracer fade finishes.
-        if (!firing)
+        // Only one beam at a time, and only at a target; Fire returns false until the tracer fade
+        // finishes.
+        if (!firing && _target != null)
         {
             firing = true;
             StartCoroutine(FirePhaser());
@@ -106,7 +105,9 @@ public class TargetedEnergyShot : TargetedShot
             tracer = new VectorLine("tracer", new Vector3[] { _muzzlePoint.position, _target.position }, laserTracerMat, 10f);
         }
 
-        // The target itself takes only damageAmt, after the sweep.
+        // The target itself takes only damageAmt, after the sweep; read now, as the target may have
+        // been set or changed after Start.
+        _damagable = _target.GetComponent<Damagable>();
         _damagable.OnDamage(damageAmt, LayerMask.NameToLayer("HeroProjectile"));
         shot.Resize(new Vector3[] { _muzzlePoint.position, _muzzlePoint.position });
         tracer.Resize(new Vector3[] { _muzzlePoint.position, _target.position });

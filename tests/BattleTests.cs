@@ -102,7 +102,10 @@ public class BattleTests {
 			bool dialog = false;
 			Callback<MissionManager.PostBattleMessage> onDialog = m => dialog = m.heroName == "Cadet Rex";
 			Messenger.AddListener<MissionManager.PostBattleMessage>("OnUpgradeDialog", onDialog);
-			Assert.True(host.KillHero(40));
+			// A laser shot a minion blows up explodes where it is, once (not again at the origin).
+			List<EffectTime> stray = new List<EffectTime>();
+			Assert.True(host.KillHero(40, () => stray.AddRange(System.Array.FindAll(Object.FindObjectsOfType<EffectTime>(), e => e.transform.position == Vector3.zero))));
+			Assert.Empty(stray);
 			host.Run("wait 0.7");
 			Scrap[] scrap = Object.FindObjectsOfType<Scrap>();
 			Assert.InRange(scrap.Length, 2, 4);

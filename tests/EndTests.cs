@@ -43,6 +43,9 @@ public class EndTests {
 			// The ship's explosions are the ones set in front of it, at z -1.8.
 			host.Watch(4.5f, () => explosions.UnionWith(System.Array.FindAll(Object.FindObjectsOfType<EffectTime>(), e => e.transform.position.z == -1.8f)));
 			Assert.Equal(20, explosions.Count);
+			// The ports went with their minions at once; the hull is still blowing up.
+			Assert.True(Host.Ship);
+			Assert.Null(GameObject.Find("Port1"));
 			host.Run("wait 9.5");
 			Assert.All(ports, p => Assert.False(p));
 			Transform wreck = Object.FindObjectOfType<MothershipWreckage>().transform, part = wreck.Find("Part1");

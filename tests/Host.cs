@@ -61,12 +61,14 @@ public sealed class Host : IDisposable {
 		}
 	}
 
-	/// <summary>A finger drawn from the point to the target in seven steps a frame apart.</summary>
-	public void Drag(Vector3 from, Vector3 to) {
-		string command = "drag";
-		for (int i = 0; i <= 6; i++) {
-			Vector3 p = Vector3.Lerp(from, to, i / 6f);
-			command += FormattableString.Invariant($" {p.x} {p.y}");
+	/// <summary>A finger drawn through the points, six steps a frame apart from each to the next.</summary>
+	public void Drag(params Vector3[] points) {
+		string command = FormattableString.Invariant($"drag {points[0].x} {points[0].y}");
+		for (int leg = 1; leg < points.Length; leg++) {
+			for (int i = 1; i <= 6; i++) {
+				Vector3 p = Vector3.Lerp(points[leg - 1], points[leg], i / 6f);
+				command += FormattableString.Invariant($" {p.x} {p.y}");
+			}
 		}
 		Run(command);
 	}
@@ -80,12 +82,13 @@ public sealed class Host : IDisposable {
 		}
 	}
 
-	/// <summary>Fires at the current hero until it is gone; false if it still stands after the time.</summary>
-	public bool KillHero(float seconds) {
+	/// <summary>Fires at the current hero until it is gone, looking after each tenth of a second;
+	/// false if it still stands after the time.</summary>
+	public bool KillHero(float seconds, Action look = null) {
 		HeroVehicle hero = Hero;
 		for (float t = 0; t < seconds && hero; t += 0.5f) {
 			FireAt(hero.transform.position);
-			Run("wait 0.5");
+			Watch(0.5f, look ?? (() => { }));
 		}
 		return !hero;
 	}
