@@ -32,8 +32,9 @@ public class WorldSwipe : MonoBehaviour
             SetVelocity(velocity);
         }
 
-        // The zero check makes the snap run once per stop rather than every frame.
-        if (Mathf.Abs(velocity) < .1f && velocity != 0f)
+        // The zero check makes the snap run once per stop rather than every frame, and only once
+        // the finger is up.
+        if (!down && Mathf.Abs(velocity) < .1f && velocity != 0f)
         {
             velocity = 0f;
 
@@ -41,13 +42,13 @@ public class WorldSwipe : MonoBehaviour
 
             float count = 4;
             // Four stops 90 degrees apart at 0, 90, 180 and 270. A current angle of 100 snaps to
-            // 180.
+            // 180, and one above 270 to 360, which is 0.
             float spacing = 360 / count;
 
             Vector3 rotation = worldContainer.transform.eulerAngles;
             float current = rotation.y;
             
-            for(float i = 0; i < 360; i += spacing)
+            for(float i = 0; i <= 360; i += spacing)
             {
                 if(current < i)
                 {

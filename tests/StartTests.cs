@@ -42,7 +42,15 @@ public class StartTests {
 			Assert.Equal(180f, cards[1].cover.transform.eulerAngles.y, 1);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 
-			host.Run("drag 0 0 -5 0 -10 0 -15 0 -20 0 -25 0 -30 0 -35 0 -40 0", "wait 3", "tap basic_2/GoButton", "wait 0.1");
+			Transform world = GameObject.Find("World").transform;
+			host.Run("drag 0 0 -5 0 -10 0 -15 0 -20 0 -25 0 -30 0 -35 0 -40 0", "wait 3");
+			Assert.Equal(90f, world.eulerAngles.y, 1);
+			// Past the last stop the world snaps round to 0; a slow drag snaps only once let go.
+			host.Run("drag 0 0 -15 0 -30 0 -45 0 -60 0 -75 0 -90 0 -105 0 -120 0", "wait 3");
+			Assert.Equal(0f, world.eulerAngles.y, 1);
+			host.Run("drag 0 0 -0.05 0 -0.1 0 -0.15 0 -0.2 0", "wait 3");
+			Assert.Equal(90f, world.eulerAngles.y, 1);
+			host.Run("tap basic_2/GoButton", "wait 0.1");
 			Assert.Equal("Encounter", Application.loadedLevelName);
 			Assert.Equal("basic_2", Singleton<MissionDetails>.Instance.encounterId);
 			Assert.Equal("BASIC", Singleton<MissionDetails>.Instance.encounterType);
