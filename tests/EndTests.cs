@@ -14,6 +14,9 @@ public class EndTests {
 			Assert.Equal(at, Host.Hero.transform.position);
 			Assert.Equal("Paused", Host.Find<UILabel>("OutcomeLabel").text);
 			Assert.True(Host.Find<UISprite>("MenuBackground").color.a > 0.5f);
+			// Never saved, the volumes start full.
+			Assert.Equal(1f, MasterAudio.PlaylistMasterVolume);
+			Assert.Equal(1f, MasterAudio.MasterVolumeLevel);
 
 			host.Run("slide MusicVolume 0.4", "slide SfxVolume 0.6", "tap MenuButton", "wait 0.5");
 			Assert.Equal(1f, Time.timeScale);
