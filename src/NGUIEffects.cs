@@ -61,7 +61,7 @@ public class NGUIEffects {
 		}
 	}
 	
-	public static void TypewriterSingleLoop(UILabel label, string text, float durationBetweenCharacters, AudioClip clip)
+	public static IEnumerator TypewriterSingleLoop(UILabel label, string text, float durationBetweenCharacters, AudioClip clip)
 	{
     	float elapsed = 0f;
     	int index = 0;
@@ -88,6 +88,7 @@ public class NGUIEffects {
 				{
 					elapsed+=Time.deltaTime;
 				}
+	            yield return null;
 	        }
 	    }
 	}
