@@ -42,15 +42,15 @@ public class ColliderOutline2D : MonoBehaviour
 	public void Show(bool enabled, Vector3 start)
 	{
 		BoxCollider collider = GetComponent<BoxCollider>();
-		// The sprite offset is added to the collider center on every call, so it builds up across
-		// calls.
-		collider.center = new Vector3(collider.center.x + sprite.offset.x, collider.center.y + sprite.offset.y, collider.center.z);
+		// The collider is centred on the sprite's offset.
+		collider.center = new Vector3(sprite.offset.x, sprite.offset.y, collider.center.z);
 		Vector3[] localVertexPositions = RandomUtilities.GetColliderVertexPositions(gameObject, Camera.main, UICamera.mainCamera, start);
 
 		// so now we have our 0,1,2,3 extreme corners
 		continuous = new Vector3[6] {localVertexPositions[0], localVertexPositions[2], localVertexPositions[3], localVertexPositions[1], localVertexPositions[0], start};
 		outline.SetColors(new Color[5] {Color.red, Color.blue, Color.green, Color.cyan, Color.magenta});
 		outline.points3 = continuous;
+		outline.Draw3D();
 		outline.vectorObject.SetActive(enabled);
 
 	}
