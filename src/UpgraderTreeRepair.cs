@@ -82,23 +82,24 @@ public class UpgraderTreeRepair : UpgradeTree {
     }
 
     private void OnHealthChange(float currentHealth, float maxHealth) {
-        mothershipHealth = currentHealth;
+        // The message carries the health as a fraction of maxHealth.
+        mothershipHealth = currentHealth * maxHealth;
         maxMothershipHealth = maxHealth;
     }
 
     private string CalculateCoreLevel(float currentHealth, float maxHealth) {
         float healthPercent = currentHealth / maxHealth;
         // Quarters of the health fraction: ceil(f*4)-1, floored at 0. For example, 0.2 gives
-        // "fine", 0.5 "caution", 0.6 "danger" and 1.0 "critical".
+        // "critical", 0.5 "danger", 0.6 "caution" and 1.0 "fine".
         int healthIndex = Mathf.Max(Mathf.CeilToInt(healthPercent * 4) - 1, 0);
         if (healthIndex == 0) {
-            return "fine";
-        } else if (healthIndex == 1) {
-            return "caution";
-        } else if (healthIndex == 2) {
-            return "danger";
-        } else {
             return "critical";
+        } else if (healthIndex == 1) {
+            return "danger";
+        } else if (healthIndex == 2) {
+            return "caution";
+        } else {
+            return "fine";
         }
     }
 }
