@@ -148,7 +148,7 @@ public class EncounterSummary : PostEncounterView
 
 
         // Add Fun Obituary stuff
-		switch(Random.Range(0, 3))
+		switch(Random.Range(0, 4))
 		{	
             case 0:
                 stats.Add("Total Starfleet budget wasted: \\n" + tab + "$" + Random.Range(1000,100000000));
@@ -229,7 +229,7 @@ public class EncounterSummary : PostEncounterView
 		float elapsed = 0.0f;
 		
 		Vector3 startScale = new Vector3(endScale.x + 2, endScale.y +2, endScale.z + 2);
-		Vector3 startRotation = new Vector3(endRotation.x, endRotation.y, endRotation.z += 15);
+		Vector3 startRotation = new Vector3(endRotation.x, endRotation.y, endRotation.z + 15);
 		
 		_status.enabled = true;
 		yield return null;

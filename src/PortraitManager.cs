@@ -66,6 +66,8 @@ public class PortraitManager
 		Material material = new Material(Shader.Find("Unlit/Transparent Desaturated"));
         material.SetTexture("_MainTex", _atlasTexture);
         _portraitAtlas.spriteMaterial = material;
+		// Sprites of an earlier build point into the texture just replaced.
+		_portraitAtlas.spriteList.Clear();
 		
 		// coordinates, textures and names share indices, so sprite i comes from file i; sprites
 		// whose packed width differs from the source width are skipped.

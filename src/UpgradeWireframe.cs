@@ -117,7 +117,7 @@ public class UpgradeWireframe : MonoBehaviour
         VectorLine l = lines[portIndex];
         if (l == null)
         {
-            l = new VectorLine("wireframe_connector_guide", new Vector3[] { Vector3.zero, Vector3.zero }, null, 3f, LineType.Continuous);
+            l = new VectorLine("wireframe_connector_guide", new Vector3[] { Vector3.zero, Vector3.zero }, m_LineMaterial, 3f, LineType.Continuous);
             l.Draw3D();
 
             l.vectorObject.transform.localPosition = Vector3.zero;
