@@ -148,7 +148,7 @@ public class EncounterSummary : PostEncounterView
 
 
         // Add Fun Obituary stuff
-		switch(Random.Range(0, 4))
+		switch(Random.Range(0, 3))
 		{	
             case 0:
                 stats.Add("Total Starfleet budget wasted: \\n" + tab + "$" + Random.Range(1000,100000000));
