@@ -62,8 +62,10 @@ public class HeroTests {
 
 			// A minion that flies through a settled gravity mine's field and out of it is let go.
 			GravityMine mine = null;
-			for (float settled = 0, i = 0; settled < 2.2f && i < 600; i++, settled = mine ? settled + 0.1f : 0) {
+			float settled = 0;
+			for (int i = 0; i < 600 && settled < 2.2f; i++) {
 				host.Run("wait 0.1");
+				settled = mine ? settled + 0.1f : 0;
 				mine = mine ? mine : Object.FindObjectOfType<GravityMine>();
 			}
 			MinionPhysicsVehicle minion = System.Array.Find(Host.Ship.ports, p => p.portedMinion).portedMinion;
