@@ -11,9 +11,9 @@ public class AngledTripleShot :LaserProjectile{
     }
     public override bool Fire(Vector3 inheritedVelocity)
     {
-        bool checkForNoHit = Physics.Raycast(this.gameObject.transform.position, fireForward, float.PositiveInfinity, LayerMaskHelper.OnlyIncluding(LayerMask.NameToLayer("HeroShield")));
+        bool shieldInWay = Physics.Raycast(this.gameObject.transform.position, fireForward, float.PositiveInfinity, LayerMaskHelper.OnlyIncluding(LayerMask.NameToLayer("HeroShield")));
 
-        if (_projectilePrefab != null && !checkForNoHit)
+        if (_projectilePrefab != null && !shieldInWay)
         {
             if (center)
             {
@@ -25,13 +25,13 @@ public class AngledTripleShot :LaserProjectile{
                 bullet.GetComponent<Rigidbody>().velocity = fireForward * 1000f;
                 bullet.GetComponent<Rigidbody>().drag = 0;
                 bullet.transform.parent = _transform;
-                Vector3 down = _muzzlePoint.position;
-                down.z = -2;
-                bullet.transform.position = down;
+                Vector3 pos = _muzzlePoint.position;
+                pos.z = -2;
+                bullet.transform.position = pos;
             }
             if (left)
             {
-                float angle = (float)Mathf.PI / 4.0f;
+                float angle = Mathf.PI / 4.0f;
                 Vector3 v1 = fireForward;
 
      
@@ -50,13 +50,13 @@ public class AngledTripleShot :LaserProjectile{
                 }
                 bullet.GetComponent<Rigidbody>().velocity = new Vector3(X1, Z1,0)*1000f;
                 bullet.GetComponent<Rigidbody>().drag = 0;
-                Vector3 down = _muzzlePoint.position;
-                down.z = -2;
-                bullet.transform.position = down;
+                Vector3 pos = _muzzlePoint.position;
+                pos.z = -2;
+                bullet.transform.position = pos;
             }
             if (right)
             {
-                float angle = -(float)Mathf.PI / 4.0f;
+                float angle = -Mathf.PI / 4.0f;
                 Vector3 v1 = fireForward;
 
      
@@ -76,9 +76,9 @@ public class AngledTripleShot :LaserProjectile{
                 bullet.GetComponent<Rigidbody>().velocity = new Vector3(X1, Z1,0)*1000f;
                 bullet.GetComponent<Rigidbody>().drag = 0;
                 bullet.transform.parent = _transform;
-                Vector3 down = _muzzlePoint.position;
-                down.z = -2;
-                bullet.transform.position = down;
+                Vector3 pos = _muzzlePoint.position;
+                pos.z = -2;
+                bullet.transform.position = pos;
             }
             return true;
         }
