@@ -182,7 +182,7 @@ public class BasicHeroDirectives : DirectivePack
         if (_vehicle != null && openNodes != null)
         {
             SpatialNode movenode = openNodes[0];
-            SpatialNode minenode = openNodes[1];
+            SpatialNode shieldnode = openNodes[1];
 
             Vector3 startPosition = _vehicle.transform.position;
             var startDistance = Vector3.Distance(startPosition, movenode.transform.position);
@@ -195,7 +195,7 @@ public class BasicHeroDirectives : DirectivePack
                 Shield shield = _aiManager.BindDeployable<Shield>(instance);
                 // After the move the current hero node is movenode, so the shield animates from
                 // there to the middle node.
-                shield.AnimateShield(_aiManager.GetCurrentHeroNode(), minenode);
+                shield.AnimateShield(_aiManager.GetCurrentHeroNode(), shieldnode);
 
                 float waitfordirective = 0f;
                 while (waitfordirective < directive.waitAfter)

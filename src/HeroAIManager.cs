@@ -9,10 +9,10 @@ using   System.Collections.Generic;
 public class HeroAIManager : MonoBehaviour
 {
 
-	SpatialNode[] mineManager;
-	SpatialNode[] shieldManager;
+	SpatialNode[] mineNodes;
+	SpatialNode[] shieldNodes;
 	HeroMovementNode[] movementNodes;
-	SpatialNode[] everyOtherMineManager;
+	SpatialNode[] spacedMineNodes;
 	private HeroVehicle _vehicle;
 	private int activeMissiles;
 	public GameObject minePrefab;
@@ -24,19 +24,19 @@ public class HeroAIManager : MonoBehaviour
 	}
 
 	void Awake(){
-		mineManager = GetComponentsInChildren<MineNode>();
-		shieldManager = GetComponentsInChildren<ShieldNode>();
+		mineNodes = GetComponentsInChildren<MineNode>();
+		shieldNodes = GetComponentsInChildren<ShieldNode>();
 		movementNodes = GetComponentsInChildren<HeroMovementNode>();
 
 		// Needs at least 11 mine nodes. The spaced set is slots 0, 5 and 10.
-		everyOtherMineManager = new SpatialNode[3];
-		everyOtherMineManager[0] = mineManager[0];
-		everyOtherMineManager[1] = mineManager[5];
-		everyOtherMineManager[2] = mineManager[10];
+		spacedMineNodes = new SpatialNode[3];
+		spacedMineNodes[0] = mineNodes[0];
+		spacedMineNodes[1] = mineNodes[5];
+		spacedMineNodes[2] = mineNodes[10];
 	}
 
 	public bool ShieldInSlot(){
-		SpatialNode node = shieldManager[_vehicle._currentNode.slot];
+		SpatialNode node = shieldNodes[_vehicle._currentNode.slot];
 		return node._object != null;
 	}
 
@@ -62,7 +62,7 @@ public class HeroAIManager : MonoBehaviour
 
 	public int UsedSpacedFarSlots(){
 		int count = 0;
-		foreach(SpatialNode node in everyOtherMineManager){
+		foreach(SpatialNode node in spacedMineNodes){
 			if(node._object != null){
 				count++;
 			}
@@ -73,7 +73,7 @@ public class HeroAIManager : MonoBehaviour
 
 	public int UsedFarSlots(){
 		int count = 0;
-		foreach(SpatialNode node in mineManager){
+		foreach(SpatialNode node in mineNodes){
 			if(node._object != null){
 				count++;
 			}
@@ -83,7 +83,7 @@ public class HeroAIManager : MonoBehaviour
 	
 	public int UsedMiddleSlots(){
 		int count = 0;
-		foreach(SpatialNode node in shieldManager){
+		foreach(SpatialNode node in shieldNodes){
 			if(node._object != null){
 				count++;
 			}
@@ -99,15 +99,15 @@ public class HeroAIManager : MonoBehaviour
 	}
 
 	public SpatialNode GetMidNode(int index){
-		if(index >= 0 && index < shieldManager.Length){
-			return shieldManager[index];
+		if(index >= 0 && index < shieldNodes.Length){
+			return shieldNodes[index];
 		}
 		return null;
 	}
 
 	public SpatialNode GetFarNode(int index){
-		if(index >= 0 && index < mineManager.Length){
-			return mineManager[index];
+		if(index >= 0 && index < mineNodes.Length){
+			return mineNodes[index];
 		}
 		return null;
 	}
@@ -179,9 +179,9 @@ public class HeroAIManager : MonoBehaviour
 			}
 			nodeTries++;
 			directiveTries++;
-			// The wrap is bounded by shieldManager.Length, not movementNodes. The cap of 20 tries
+			// The wrap is bounded by shieldNodes.Length, not movementNodes. The cap of 20 tries
 			// bounds the loop if the two lengths differ.
-			if(nodeTries >= shieldManager.Length){
+			if(nodeTries >= shieldNodes.Length){
 				nodeTries = 0;
 			}
 			if(directiveTries > 20){
@@ -198,14 +198,14 @@ public class HeroAIManager : MonoBehaviour
 	public SpatialNode[] FindSpotForShield(){
 		bool open = false;
 		SpatialNode[] nodes = new SpatialNode[2];
-		int randomStart = Random.Range(0, shieldManager.Length);
+		int randomStart = Random.Range(0, shieldNodes.Length);
 		int nodeTries = randomStart;
 		
 		do{
-			// Uses the same index for movementNodes and shieldManager, so lane i must line up with
+			// Uses the same index for movementNodes and shieldNodes, so lane i must line up with
 			// shield slot i.
 			SpatialNode node = movementNodes[nodeTries];
-			SpatialNode shieldnode = shieldManager[nodeTries];
+			SpatialNode shieldnode = shieldNodes[nodeTries];
 			if(shieldnode._object == null){
 				nodes[0] = node;
 				nodes[1] = shieldnode;
@@ -213,7 +213,7 @@ public class HeroAIManager : MonoBehaviour
 				break;
 			}
 			nodeTries++;
-			if(nodeTries >= shieldManager.Length){
+			if(nodeTries >= shieldNodes.Length){
 				nodeTries = 0;
 			}
 		}while(nodeTries != randomStart);
@@ -315,7 +315,7 @@ public class HeroAIManager : MonoBehaviour
 			int randomStart = Random.Range(0, movementNodes.Length);
 			HeroMovementNode node = movementNodes[randomStart];
 			SpatialNode forward = node.ForwardNode();
-			SpatialNode[] forwardNodes = everyOtherMineManager;
+			SpatialNode[] forwardNodes = spacedMineNodes;
 			int randomForward = Random.Range(0, forwardNodes.Length);
 			int forwardIndex = randomForward;
 			do{
@@ -391,13 +391,13 @@ public class HeroAIManager : MonoBehaviour
 	/// </summary>
 	public int FindSpotForShield2(){
 
-		int randomStart = Random.Range(0, shieldManager.Length);
+		int randomStart = Random.Range(0, shieldNodes.Length);
 		int nodeTries = randomStart;
 		do{
-			if(nodeTries >= shieldManager.Length){
+			if(nodeTries >= shieldNodes.Length){
 				nodeTries = 0;
 			}
-			SpatialNode shieldnode = shieldManager[nodeTries];
+			SpatialNode shieldnode = shieldNodes[nodeTries];
 			if(shieldnode._object == null){
 				return nodeTries;
 			}
@@ -411,14 +411,14 @@ public class HeroAIManager : MonoBehaviour
 	/// </summary>
 	public int FindSpotForMine2(){
 		
-		int randomStart = Random.Range(0, mineManager.Length);
+		int randomStart = Random.Range(0, mineNodes.Length);
 		int nodeTries = randomStart;
 		do{
-			if(nodeTries >= mineManager.Length){
+			if(nodeTries >= mineNodes.Length){
 				nodeTries = 0;
 			}
-			SpatialNode shieldnode = mineManager[nodeTries];
-			if(shieldnode._object == null){
+			SpatialNode minenode = mineNodes[nodeTries];
+			if(minenode._object == null){
 				return nodeTries;
 			}
 			nodeTries++;
@@ -447,20 +447,20 @@ public class HeroAIManager : MonoBehaviour
 	}
 
 	public SpatialNode[] GetMidNodes(){
-		return shieldManager;
+		return shieldNodes;
 	}
 
 	public SpatialNode[] GetFarNodes(){
-		return mineManager;
+		return mineNodes;
 	}
 
 	public SpatialNode[] GetNodesForZone(SpatialNode.SpatialNodeZone zone){
 		if(zone == SpatialNode.SpatialNodeZone.HERO){
 			return movementNodes;
 		} else if(zone == SpatialNode.SpatialNodeZone.MID){
-			return shieldManager;
+			return shieldNodes;
 		}
-		return mineManager;
+		return mineNodes;
 	}
 
 	public SpatialNode GetCurrentHeroNode(){
