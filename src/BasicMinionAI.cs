@@ -8,10 +8,10 @@ using System.Collections.Generic;
 /// </summary>
 public class AIDirective
 {
-    public AIDirective(string a, float w)
+    public AIDirective(string action, float waitAfter)
     {
-        action = a;
-        waitAfter = w;
+        this.action = action;
+        this.waitAfter = waitAfter;
     }
 
     public string action = string.Empty;
@@ -22,7 +22,7 @@ public class AIDirective
 
 /// <summary>
 /// Forwards damage to its target and drops damage until setTarget has run. setTarget reads
-/// dam.collisionType, so dam must be non-null.
+/// target.collisionType, so target must be non-null.
 /// </summary>
 public class DamagableBubbler : Damagable
 {
@@ -34,10 +34,10 @@ public class DamagableBubbler : Damagable
         }
     }
 
-    public void setTarget(Damagable dam)
+    public void setTarget(Damagable target)
     {
-        _bubblerTarget = dam;
-        collisionType = dam.collisionType;
+        _bubblerTarget = target;
+        collisionType = target.collisionType;
     }
 
     public override Damagable GetParentDamagable()
@@ -66,7 +66,7 @@ public class BasicGlitchDirectives : BasicHeroDirectives
         }
         else if (directive.action == "MOVE FORWARD")
         {
-            StartCoroutine(MoveToLane2(directive));
+            StartCoroutine(MoveToOpenSpot(directive));
             return HeroAIManager.DirectiveState.HANDLED;
         }
         else if (directive.action == "DEPLOY MINE")
@@ -201,7 +201,7 @@ public class BasicGlitchDirectives : BasicHeroDirectives
         _aiManager.PushAIDirective();
     }
 
-    IEnumerator MoveToLane2(AIDirective directive)
+    IEnumerator MoveToOpenSpot(AIDirective directive)
     {
         // A null spot skips both the move and the wait.
         SpatialNode node = FindOpenMoveSpot();
