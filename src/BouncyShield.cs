@@ -16,7 +16,6 @@ public class BouncyShield : Shield
 
     protected override IEnumerator MoveShield(SpatialNode start, SpatialNode end)
     {
-        float duration = 2.0f;
         float elapsed = 0.0f;
 
         // The destination is locked before travel begins.

@@ -14,12 +14,12 @@ public class CircleRadius : MonoBehaviour {
     // Update is called once per frame
     void Update() {
         // Angle 0 starts at (0, radius), then turns clockwise.
-        float getZ = Mathf.Cos(elapsed) * radius;
-        float getX = Mathf.Sin(elapsed) * radius;
+        float y = Mathf.Cos(elapsed) * radius;
+        float x = Mathf.Sin(elapsed) * radius;
 
         Vector3 newPosition = transform.localPosition;
-        newPosition.x = getX;
-        newPosition.y = getZ;
+        newPosition.x = x;
+        newPosition.y = y;
         transform.localPosition = newPosition;
         elapsed += Time.deltaTime * speed;
     }

@@ -39,19 +39,18 @@ public class CurtainHelper : MonoBehaviour
 		curtainGO.transform.localScale = new Vector3(100000, 100000, 100000);
 	}
 	
-	public void AnimateCurtain(bool open, Color fr, Color to, float d, CurtainChangeCallback callback)
+	public void AnimateCurtain(bool open, Color from, Color to, float duration, CurtainChangeCallback callback)
 	{
-		StartCoroutine(AnimateCurtainRoutine(open, fr, to, d, callback));
+		StartCoroutine(AnimateCurtainRoutine(open, from, to, duration, callback));
 	}
 	
 	/// <summary>
 	/// Closing turns the collider on before the fade, and opening turns it off only after the fade.
-	/// Time comes from TimeKeeper animation time, not Time.deltaTime. If d is 0 or less, the colour
-	/// jumps straight to the target. The callback runs last.
+	/// Time comes from TimeKeeper animation time, not Time.deltaTime. If duration is 0 or less, the
+	/// colour jumps straight to the target. The callback runs last.
 	/// </summary>
-	public IEnumerator AnimateCurtainRoutine(bool open, Color fr, Color to, float d, CurtainChangeCallback callback)
+	public IEnumerator AnimateCurtainRoutine(bool open, Color from, Color to, float duration, CurtainChangeCallback callback)
 	{
-		float duration = d;
 		float elapsed = 0;
 		
 		if (!open)
@@ -61,7 +60,7 @@ public class CurtainHelper : MonoBehaviour
 		
 		while (elapsed < duration)
 		{
-			_sprite.color = Color.Lerp(fr, to, elapsed / duration);
+			_sprite.color = Color.Lerp(from, to, elapsed / duration);
 			elapsed += TimeKeeper.Instance().AnimationTime();
 			yield return null;
 		}

@@ -159,12 +159,12 @@ public class EncounterItem : MonoBehaviour
         // throws.
         if (saveData != null)
         {
-            bool val = (bool)saveData["enabled"];
-            _play.text = val ? "GO!" : string.Empty;
-            _locked.enabled = !val;
+            bool unlocked = (bool)saveData["enabled"];
+            _play.text = unlocked ? "GO!" : string.Empty;
+            _locked.enabled = !unlocked;
             // The play label sits under its button, so the button is reached through the label's
             // parent.
-            _play.transform.parent.GetComponent<UIButton>().enabled = val;
+            _play.transform.parent.GetComponent<UIButton>().enabled = unlocked;
         }
         else
         {

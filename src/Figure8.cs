@@ -12,15 +12,14 @@ public class Figure8 : MonoBehaviour {
 		float t = elapsed;
 
 		float size = 40.0f;
-		float PI = 3.1415927f;
 		// Cos times the absolute value of cos gives the vertical swing of plus or minus 80. x uses
 		// cos times sin, which is at most plus or minus 40.
-		float posz = 2 * size * Mathf.Cos(2 * PI * t)*Mathf.Sqrt(Mathf.Pow((Mathf.Cos(2 * PI * t)),2));
-		float posx = 2 * size * Mathf.Cos(2 * PI * t) * Mathf.Sin(2 * PI * t);
+		float posy = 2 * size * Mathf.Cos(2 * Mathf.PI * t)*Mathf.Sqrt(Mathf.Pow((Mathf.Cos(2 * Mathf.PI * t)),2));
+		float posx = 2 * size * Mathf.Cos(2 * Mathf.PI * t) * Mathf.Sin(2 * Mathf.PI * t);
 
 		Vector3 pos = transform.localPosition;
 		pos.x = posx;
-		pos.y = posz;
+		pos.y = posy;
 		transform.localPosition = pos;
 
 	}

@@ -109,7 +109,6 @@ public class GamePlayHUD : MonoBehaviour {
 
     public void SetHeroHealthCount(float val, float maxHealth, bool setup)
     {
-        float realVal = val;
         // Only a drop in health flashes white; gains do not.
         if (val < heroLastHealth)
         {
@@ -127,7 +126,7 @@ public class GamePlayHUD : MonoBehaviour {
         {
             // val is a fraction of the sprite's width doubled, e.g. 0.5 on a 64-pixel sprite gives
             // 64.
-            _heroHealthBar.width = Mathf.FloorToInt(realVal * _heroHealthBar.atlas.GetSprite(_heroHealthBar.spriteName).width * 2);
+            _heroHealthBar.width = Mathf.FloorToInt(val * _heroHealthBar.atlas.GetSprite(_heroHealthBar.spriteName).width * 2);
             _heroHealthBar.enabled = true;
         }
 
@@ -170,9 +169,9 @@ public class GamePlayHUD : MonoBehaviour {
         _heroLifeSprite.spriteName = "symbol-" + type.ToLower();
     }
 
-    public void AddToScore(float s)
+    public void AddToScore(float points)
     {
-        score += s;
+        score += points;
         // Zero-padded to eight digits, e.g. 1234 shows as "00001234".
         _heroScoreLabel.text = score.ToString("00000000");
     }
