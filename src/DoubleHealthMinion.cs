@@ -22,8 +22,8 @@ public class DoubleHealthMinion : MinionTypeBase {
         // At one hit left, the sprite switches to the "-1" damaged frame for this level.
         if(_damagable.hitsRemaining == 1)
         {
-            string s = ResourceManager.Instance.GetQualityString() + "-minion-2hit-lvl" + (levelDetails.index + 1).ToString() + "-1";
-            int idx = _sprite.atlas.GetIndexByName(s);
+            string spriteName = ResourceManager.Instance.GetQualityString() + "-minion-2hit-lvl" + (levelDetails.index + 1).ToString() + "-1";
+            int idx = _sprite.atlas.GetIndexByName(spriteName);
             _sprite.SetSprite(_sprite.atlas, idx, false);
         }
 
