@@ -44,7 +44,7 @@ public class IKTest : MonoBehaviour {
 
 		_jointTransforms = new Transform[_joints.Length];
 		for(int i = 0; i < _joints.Length; i++){
-			_jointTransforms[i] = (_joints[i] as Joint).transform;
+			_jointTransforms[i] = _joints[i].transform;
 		}
 
 
@@ -97,15 +97,15 @@ public class IKTest : MonoBehaviour {
 		{
 			Bone bone = _bones[i];
 			// Adds a new bubbler every call, so calling this twice gives each bone two.
-			DamagableBubbler sb = (bone as Bone).gameObject.AddComponent<DamagableBubbler>(); 
-			sb.setTarget(dam);
+			DamagableBubbler bubbler = bone.gameObject.AddComponent<DamagableBubbler>(); 
+			bubbler.setTarget(dam);
         }
 
 		//Magnet can be trigger collider, if it's not off, we damage it too
 		if(!_magnet.GetComponent<Collider>().isTrigger)
 		{
-			DamagableBubbler msb = (_magnet as Magnet).gameObject.AddComponent<DamagableBubbler>(); 
-			msb.setTarget(dam);
+			DamagableBubbler magnetBubbler = _magnet.gameObject.AddComponent<DamagableBubbler>(); 
+			magnetBubbler.setTarget(dam);
 		}
 
 	}
@@ -151,14 +151,14 @@ public class IKTest : MonoBehaviour {
 				// Aims two units along the direction to the target instead of at the target
 				// itself, so each step pulls the effector only slightly.
 				Vector3 armTarget = m_Effector.position + (normArmTarget * 2);
-	            ComputeIK2(armTarget);
+	            ComputeIK(armTarget);
 			}
 			else
 			{
 				// Falls back to idleTarget, which must be set when target is null.
 				Vector3 normArmTarget = (idleTarget.position - m_Effector.position).normalized;
 				Vector3 armTarget = m_Effector.position + (normArmTarget * 2);
-				ComputeIK2(armTarget);
+				ComputeIK(armTarget);
 
 			}
 
@@ -168,7 +168,7 @@ public class IKTest : MonoBehaviour {
 		tickElapsed += Time.fixedDeltaTime;
     }
 
-	bool ComputeIK2(Vector3 end)
+	bool ComputeIK(Vector3 end)
 	{
 		for(int i = 0; i < _jointTransforms.Length; i++){
 			// One CCD pass from first to last joint; minMaxLimit is passed but not applied inside
@@ -197,9 +197,9 @@ public class IKTest : MonoBehaviour {
 		float dotProduct, crossProduct;
 		// If the joint sits on the effector or target, the product is zero and both ratios become
 		// NaN.
-		float times = effector_vectorL * target_vectorL;
-		dotProduct = (effector_vectorX * target_vectorX + effector_vectorY * target_vectorY) / times;
-		crossProduct = (effector_vectorX * target_vectorY - effector_vectorY * target_vectorX) / times;
+		float lengthProduct = effector_vectorL * target_vectorL;
+		dotProduct = (effector_vectorX * target_vectorX + effector_vectorY * target_vectorY) / lengthProduct;
+		crossProduct = (effector_vectorX * target_vectorY - effector_vectorY * target_vectorX) / lengthProduct;
 		
 		float angle;
 		
@@ -211,14 +211,14 @@ public class IKTest : MonoBehaviour {
 			angle = -angle;
 		}
 		
-		Vector3 targetEulerAngle2 = jointTrans.localEulerAngles;
+		Vector3 targetEulerAngle = jointTrans.localEulerAngles;
 		// Euler z in degrees plus the radian turn, wrapped to about -π..π: 350° plus 0.3 rad comes
 		// back near -4.8°.
-		float z = SimplifyAngle(targetEulerAngle2.z * Mathf.Deg2Rad + angle) * Mathf.Rad2Deg;
-		if (!Mathf.Approximately(targetEulerAngle2.z, z))
+		float z = SimplifyAngle(targetEulerAngle.z * Mathf.Deg2Rad + angle) * Mathf.Rad2Deg;
+		if (!Mathf.Approximately(targetEulerAngle.z, z))
 		{
-			targetEulerAngle2.z = z;
-			jointTrans.localRotation = Quaternion.Euler(targetEulerAngle2);
+			targetEulerAngle.z = z;
+			jointTrans.localRotation = Quaternion.Euler(targetEulerAngle);
 		}
 		
 	}
@@ -263,11 +263,11 @@ public class IKTest : MonoBehaviour {
 		// Bones collapse one at a time from the last to the first, each waiting until it finishes
 		// plus one more frame.
 		for(int i = _bones.Length -1; i >= 0; --i){
-			Bone busy = _bones[i];
+			Bone bone = _bones[i];
 			
-			busy.CollapseBone();
+			bone.CollapseBone();
 			
-			while(!busy.IsFinished())
+			while(!bone.IsFinished())
 			{
 				yield return null;
 			}
@@ -282,11 +282,11 @@ public class IKTest : MonoBehaviour {
 	{
 		// Bones inflate in the same last-to-first order as retraction, one at a time.
 		for(int i = _bones.Length -1; i >= 0; --i){
-			Bone busy = _bones[i];
+			Bone bone = _bones[i];
 			
-			busy.InflateBone();
+			bone.InflateBone();
 			
-			while(!busy.IsFinished())
+			while(!bone.IsFinished())
 			{
 				yield return null;
 			}
