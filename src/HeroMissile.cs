@@ -149,12 +149,12 @@ public class HeroMissile : Deployable
                 {
                     if(port.portedMinion != null)
                     {
-                        Vector3 pos2 = port.portedMinion.transform.position;
+                        Vector3 minionPos = port.portedMinion.transform.position;
 
-                        GameObject g = (GameObject)Instantiate(missileEffectPrefab, new Vector3(pos2.x,pos2.y,-1.8f), missileEffectPrefab.transform.rotation);
-                        g.transform.parent = port.portedMinion.transform;
-                        g.GetComponent<exSprite>().scale = new Vector2(2, 2);
-                        g.GetComponent<EffectTime>().playDuration = 3.0f;
+                        GameObject effect = (GameObject)Instantiate(missileEffectPrefab, new Vector3(minionPos.x,minionPos.y,-1.8f), missileEffectPrefab.transform.rotation);
+                        effect.transform.parent = port.portedMinion.transform;
+                        effect.GetComponent<exSprite>().scale = new Vector2(2, 2);
+                        effect.GetComponent<EffectTime>().playDuration = 3.0f;
                     }
                 }
 

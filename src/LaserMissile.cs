@@ -216,11 +216,11 @@ public class LaserMissile : MonoBehaviour
 					{
 						if (_minionBlocker != null)
 						{
-							Damagable d = _minionBlocker.GetComponent<Damagable>();
-							MinionPhysicsVehicle m = _minionBlocker.GetComponent<MinionPhysicsVehicle>();
-							d.OnDamage(d.maxHealth, LayerMask.NameToLayer("HeroProjectile"));
-							m.SetFollowPath();
-							m.SetLaseredState(false);
+							Damagable blockerDamagable = _minionBlocker.GetComponent<Damagable>();
+							MinionPhysicsVehicle blockerVehicle = _minionBlocker.GetComponent<MinionPhysicsVehicle>();
+							blockerDamagable.OnDamage(blockerDamagable.maxHealth, LayerMask.NameToLayer("HeroProjectile"));
+							blockerVehicle.SetFollowPath();
+							blockerVehicle.SetLaseredState(false);
 						}
 						
 						movable.StopFollowPath(false);
@@ -245,8 +245,8 @@ public class LaserMissile : MonoBehaviour
 				{
 					if (_minionBlocker != null)
 					{
-						Damagable d = _minionBlocker.GetComponent<Damagable>();
-						d.OnDamage(100f, LayerMask.NameToLayer("HeroProjectile"));
+						Damagable blockerDamagable = _minionBlocker.GetComponent<Damagable>();
+						blockerDamagable.OnDamage(100f, LayerMask.NameToLayer("HeroProjectile"));
 					}
 					// Damage scales with frame time, e.g. 50 × 0.02 s = 1 per frame, 100 over a 2
 					// s shot.

@@ -336,13 +336,13 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 				{
 					// An offline minion struck by a ship takes no damage and is pushed away at the
 					// hero's moveSpeed.
-					Vector3 positive = (transform.position - c.transform.position).normalized;
-					HeroVehicle hv = c.transform.GetComponent<HeroVehicle>();
-					float heroSpeed = hv._config.getFloat("moveSpeed");
+					Vector3 pushDirection = (transform.position - c.transform.position).normalized;
+					HeroVehicle hero = c.transform.GetComponent<HeroVehicle>();
+					float heroSpeed = hero._config.getFloat("moveSpeed");
 				
 					explode = false;
 					damageHeroes = false;
-					GetComponent<Rigidbody>().AddForce(positive * heroSpeed, ForceMode.VelocityChange);
+					GetComponent<Rigidbody>().AddForce(pushDirection * heroSpeed, ForceMode.VelocityChange);
 				}
 			}
 			else if(other.collisionType == Damagable.COLLISION_TYPE.MINION)
@@ -350,13 +350,13 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 				explode = true;
 				if(other.IsHitCount())
 				{
-					DamagableHitCount h = (DamagableHitCount)other;
-					h.OnDamageHitCount(1, gameObject.layer);
+					DamagableHitCount otherHitCount = (DamagableHitCount)other;
+					otherHitCount.OnDamageHitCount(1, gameObject.layer);
 				}
 				else
 				{
 					// Damage to minions without a hit count scales in steps of 50 per hitCount.
-					other.OnDamage(50 * (thisDamagable).hitCount, gameObject.layer);
+					other.OnDamage(50 * thisDamagable.hitCount, gameObject.layer);
 				}
 			}
 			else if(other.collisionType == Damagable.COLLISION_TYPE.SMALL_LASER)
@@ -433,10 +433,10 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 	{
 		if(explode && explosionPrefab != null)
 		{
-			GameObject gobj = (GameObject)Instantiate(explosionPrefab, explosionPoint, explosionPrefab.transform.rotation);
-			gobj.transform.parent = transform.parent;
-			gobj.transform.localScale = transform.localScale;
-			gobj.layer = gameObject.layer;
+			GameObject explosion = (GameObject)Instantiate(explosionPrefab, explosionPoint, explosionPrefab.transform.rotation);
+			explosion.transform.parent = transform.parent;
+			explosion.transform.localScale = transform.localScale;
+			explosion.layer = gameObject.layer;
 		}
 		
 		PlaySoundForDestroy(destroyType);
