@@ -121,9 +121,9 @@ public class JuggernautHeroDirectives : DirectivePack
             {
                 // This writes to the prefab's component, so the values carry into every turret
                 // mine instantiated from it afterwards.
-                TurretMine tm = turretMinePrefab.GetComponent<TurretMine>();
-                tm.turretMineProjectileDamage = _vehicle._config.getFloat("turret_mine_proj_damage");
-                tm.waitBetweenFire = _vehicle._config.getFloat("turretFrequency");
+                TurretMine turretMine = turretMinePrefab.GetComponent<TurretMine>();
+                turretMine.turretMineProjectileDamage = _vehicle._config.getFloat("turret_mine_proj_damage");
+                turretMine.waitBetweenFire = _vehicle._config.getFloat("turretFrequency");
                 StartCoroutine(DeployDeployable(directive, turretMinePrefab, SpatialNode.SpatialNodeZone.FAR));
                 return HeroAIManager.DirectiveState.HANDLED;
             }
@@ -339,7 +339,7 @@ public class JuggernautHeroDirectives : DirectivePack
     {
         SpatialNode currentNode = _vehicle._currentNode;
         SpatialNode.SpatialNodeZone zone = currentNode.GetZone();
-        SpatialNode.SpatialNodeZone openZone = (SpatialNode.SpatialNodeZone)(UnityEngine.Random.Range(0, 2) == 0 ? 0 : 1);
+        SpatialNode.SpatialNodeZone openZone = UnityEngine.Random.Range(0, 2) == 0 ? SpatialNode.SpatialNodeZone.HERO : SpatialNode.SpatialNodeZone.MID;
 
         if (zone == openZone)
         {
