@@ -227,17 +227,17 @@ public class MissionManager : MonoBehaviour
 	}
 	
 	private void BuildLevels() {
-                TextAsset wtf = (TextAsset) Resources.Load("HeroData/JuggernautHero");
-                IDictionary json = (IDictionary) MiniJSON.Json.Deserialize(wtf.text);
+                TextAsset heroData = (TextAsset) Resources.Load("HeroData/JuggernautHero");
+                IDictionary json = (IDictionary) MiniJSON.Json.Deserialize(heroData.text);
                 IList heroset = (IList) json["heroSet"];
                 heros = new HeroConfig[heroset.Count];
                 for (int i = 0; i < heroset.Count; i++) {
                         IDictionary hero = (IDictionary) heroset[i];
-                        string name = (string) hero["name"].ToString();
+                        string name = hero["name"].ToString();
                         IList directives = (IList) hero["directives"];
                         string[] strings = new string[directives.Count];
                         for (int j = 0; j < directives.Count; j++) {
-                                strings[j] = (string) directives[j].ToString();
+                                strings[j] = directives[j].ToString();
                         }
                         heros[i] = new HeroConfig(strings, hero, name);
                 }
@@ -358,19 +358,19 @@ public class MissionManager : MonoBehaviour
 	protected virtual IEnumerator SpawnHealthAndWait(Vector3 pos) {
 		// Random.Range with ints excludes the upper bound, so 2 to 4 scrap pieces spawn, and after
 		// them one health pickup.
-		int Ns = UnityEngine.Random.Range(2,5);
+		int scrapCount = UnityEngine.Random.Range(2,5);
 		SphereCollider sc = (SphereCollider)healthSpawn.GetComponent<Collider>();
-		exSprite[] sprites = new exSprite[Ns + 1];
-		Vector3[] randPos = new Vector3[Ns + 1];
+		exSprite[] sprites = new exSprite[scrapCount + 1];
+		Vector3[] randPos = new Vector3[scrapCount + 1];
 		Vector3 startPos = new Vector3(pos.x, pos.y, 0f);
 		Vector3 center = sc.transform.position;
-		for (int i = 0; i <= Ns; ++i) {
+		for (int i = 0; i <= scrapCount; ++i) {
 			// Each scrap piece flies to a random point inside the healthSpawn sphere's radius,
 			// projected onto the XY plane.
 			Vector2 rand = UnityEngine.Random.insideUnitCircle * sc.radius;
 			randPos[i] = center + new Vector3(rand.x, rand.y, 0);
 			
-			GameObject instance = (GameObject)Instantiate(i < Ns ? scrapPrefab : healthPrefab, startPos, UnityEngine.Quaternion.identity);
+			GameObject instance = (GameObject)Instantiate(i < scrapCount ? scrapPrefab : healthPrefab, startPos, UnityEngine.Quaternion.identity);
 			sprites[i] = instance.GetComponent<exSprite>();
 		}
 		float move = 0.6f;
@@ -463,7 +463,7 @@ public class MissionManager : MonoBehaviour
 	#endregion
 	#region Post Battle * not including the Screen the battle scene is given
 	protected IEnumerator metrics() {
-                int lastHeroId = 1;
+                int lastHeroNumber = 1;
                 float lastTime = Time.timeSinceLevelLoad;
                 MothershipVehicle mv = _mothershipVehicle;
                 float lastHealth = mv.GetComponent<Damagable>().currentHealth;
@@ -483,13 +483,13 @@ public class MissionManager : MonoBehaviour
                                         currHealth = mv.GetComponent<Damagable>().currentHealth;
 				}
 
-                                // lastHeroId is 1-based: HeroList()[lastHeroId - 1] is the hero
+                                // lastHeroNumber is 1-based: HeroList()[lastHeroNumber - 1] is the hero
                                 // whose fight is being reported. It starts at 1 for the first
                                 // hero.
-                                if (lastHeroId != -1) {
+                                if (lastHeroNumber != -1) {
                                         float battleDuration = Time.timeSinceLevelLoad - lastTime;
-                                        string heroId = HeroList()[lastHeroId - 1].GetHeroId();
-                                        HeroConfig hero = HeroList()[lastHeroId - 1];
+                                        string heroId = HeroList()[lastHeroNumber - 1].GetHeroId();
+                                        HeroConfig hero = HeroList()[lastHeroNumber - 1];
 
                                         data = new Hashtable();
 					data ["timestamp"] = uniqueishId;
@@ -529,7 +529,7 @@ public class MissionManager : MonoBehaviour
 
 				// The next report covers the hero spawned after this one. The next hero is not spawned
 				// yet, so currentHero is the 1-based index of the reported one.
-				lastHeroId = currentHero + 1;
+				lastHeroNumber = currentHero + 1;
 				launchedMinions = 0;
 				
 				postMetrics = false;
@@ -583,8 +583,8 @@ public class MissionManager : MonoBehaviour
 				StartCoroutine(DriveOnScreen(hero));
 			
 			// SPRITE STUFF
-			string thisType = BuildSpriteName(heroType.ToLower(), currentHero);
-			GamePlayHUD.Instance().SetPortraitTexture(thisType);
+			string spriteName = BuildSpriteName(heroType.ToLower(), currentHero);
+			GamePlayHUD.Instance().SetPortraitTexture(spriteName);
 			// /SPRITE STUFF
 
 			Messenger.Broadcast("OnNewHero", currentHeroObject.name, HeroesLeft());
@@ -993,7 +993,7 @@ public class MissionManager : MonoBehaviour
 
 
 		// Needs a TextureSwitcher in the scene when a ResourceManager exists, or this throws.
-		TextureSwitcher switcher2 = FindObjectOfType( typeof( TextureSwitcher ) ) as TextureSwitcher;
-		switcher2.OnTextureQualityChange(type);
+		TextureSwitcher textureSwitcher = FindObjectOfType( typeof( TextureSwitcher ) ) as TextureSwitcher;
+		textureSwitcher.OnTextureQualityChange(type);
 	}
 }
