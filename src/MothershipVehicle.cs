@@ -50,16 +50,15 @@ public class MothershipVehicle : Vehicle {
 
 		//PortState
         portState.portType = PortState.PortType.MOTHERSHIP;
-		// Index 3 comes after the ports at 0-2. UpdateMothersipComponent sends any index at or
+		// Index 3 comes after the ports at 0-2. UpdateMothershipComponent sends any index at or
 		// beyond ports.Length to the upgrade branch.
 		portState.portIndex = 3;
 		// There is one entry per upgrade type, at the index of its enum value.
-		// UpdateMothersipComponent looks entries up by that portType.
+		// UpdateMothershipComponent looks entries up by that portType.
 		portState.details = new PortState.MinionTypeDetails[(int)MothershipUpgradeTypes.COUNT];
 
 		for(int i = 0; i < (int)MothershipUpgradeTypes.COUNT; i++) {
-			PortState.MinionTypeDetails details = DetailsForUpgradeType((MothershipUpgradeTypes)i);
-			portState.details[i] = details;
+			portState.details[i] = DetailsForUpgradeType((MothershipUpgradeTypes)i);
 		}
 
 		// These are removed in OnDestroy, not OnDisable, so they stay active while the object is
@@ -227,7 +226,7 @@ public class MothershipVehicle : Vehicle {
     }
 
     /// <summary>
-    /// Nothing stops the balance going below zero. UpdateMothersipComponent compares the cost to
+    /// Nothing stops the balance going below zero. UpdateMothershipComponent compares the cost to
     /// scrapCount before calling this.
     /// </summary>
     public void RemoveScrap(float amount)
@@ -245,7 +244,7 @@ public class MothershipVehicle : Vehicle {
 	/// If portIndex is below ports.Length, the call goes to that port. Otherwise portType is
 	/// treated as a MothershipUpgradeTypes index into portState.details.
 	/// </summary>
-	void UpdateMothersipComponent(int portIndex, int portType, int levelIndex) {
+	void UpdateMothershipComponent(int portIndex, int portType, int levelIndex) {
 
         if (portIndex < ports.Length) {
 
@@ -342,10 +341,10 @@ public class MothershipVehicle : Vehicle {
             details.levels[i].title = levelDict["title"].ToString();
             details.levels[i].description = levelDict["description"].ToString();
 
-            object commaCostObj = levelDict["cost"];
+            object cost = levelDict["cost"];
             // The value goes through ToString first, so a cost stored as a number or as a string
             // both parse.
-            details.levels[i].cost = float.Parse(commaCostObj.ToString());
+            details.levels[i].cost = float.Parse(cost.ToString());
         }
 
         return details;
@@ -368,7 +367,7 @@ public class MothershipVehicle : Vehicle {
     /// </summary>
     void OnEnable()
     {
-        Messenger.AddListener<int, int, int>("UpdateShipComponent", UpdateMothersipComponent);
+        Messenger.AddListener<int, int, int>("UpdateShipComponent", UpdateMothershipComponent);
         Messenger.AddListener("OnMissionStart", OnMissionStart);
         Messenger.AddListener<MissionManager.PostBattleMessage>("OnUpgradeDialog", OnUpgradeDialog);
         Messenger.AddListener("OnHeroReady", OnHeroReady);
@@ -378,7 +377,7 @@ public class MothershipVehicle : Vehicle {
 
     void OnDisable()
     {
-        Messenger.RemoveListener<int, int, int>("UpdateShipComponent", UpdateMothersipComponent);
+        Messenger.RemoveListener<int, int, int>("UpdateShipComponent", UpdateMothershipComponent);
         Messenger.RemoveListener("OnMissionStart", OnMissionStart);
         Messenger.RemoveListener<MissionManager.PostBattleMessage>("OnUpgradeDialog", OnUpgradeDialog);
         Messenger.RemoveListener("OnHeroReady", OnHeroReady);
