@@ -326,8 +326,8 @@ public class ScienceHeroDirectives : DirectivePack {
 	/// is occupied.
 	/// </summary>
 	SpatialNode FindOpenMoveSpot(){
-		SpatialNode _curNode = _vehicle._currentNode;
-		SpatialNode.SpatialNodeZone zone = _curNode.GetZone();
+		SpatialNode currentNode = _vehicle._currentNode;
+		SpatialNode.SpatialNodeZone zone = currentNode.GetZone();
 		SpatialNode.SpatialNodeZone moveZone;
 		if(Random.Range(0,2) == 0){
 			moveZone = SpatialNode.SpatialNodeZone.HERO;
@@ -342,9 +342,9 @@ public class ScienceHeroDirectives : DirectivePack {
 		}else{
 			SpatialNode[] moveNodes = null;
 			if(moveZone == SpatialNode.SpatialNodeZone.MID){
-				moveNodes = _curNode.ForwardNodes();
+				moveNodes = currentNode.ForwardNodes();
 			}else{
-				moveNodes = _curNode.BackwardNodes();
+				moveNodes = currentNode.BackwardNodes();
 			}
 			int index = Random.Range(0, moveNodes.Length);
 			SpatialNode node = moveNodes[index];
@@ -425,12 +425,12 @@ public class ScienceHeroDirectives : DirectivePack {
 						if(_vehicle != null){
 							GameObject instance = (GameObject)Instantiate(missileProjectile, transform.position, missileProjectile.transform.rotation);
 							instance.transform.forward = transform.forward;
-							HeroMissile hm = instance.GetComponent<HeroMissile>();
+							HeroMissile missile = instance.GetComponent<HeroMissile>();
 							float missileSpeed = _vehicle._config.getFloat("empMissileSpeed");
-							hm.SetPathNormal(path);
+							missile.SetPathNormal(path);
 							Debug.Log("Fire missile Speed: " + missileSpeed);
 							// Missile speed is never below 300.
-							hm.speed = (missileSpeed < 300) ? 300 :  missileSpeed;
+							missile.speed = (missileSpeed < 300) ? 300 :  missileSpeed;
 						}
 						float waitfordirective = 0f;
 						while(waitfordirective < directive.waitAfter){
@@ -451,8 +451,8 @@ public class ScienceHeroDirectives : DirectivePack {
 	/// takes its first entry, which may be null.
 	/// </summary>
 	SpatialNode FindOpenTeleportSpot(){
-		SpatialNode _curNode = _vehicle._currentNode;
-		SpatialNode.SpatialNodeZone zone = _curNode.GetZone();
+		SpatialNode currentNode = _vehicle._currentNode;
+		SpatialNode.SpatialNodeZone zone = currentNode.GetZone();
 		SpatialNode.SpatialNodeZone moveZone;
 		if(Random.Range(0,2) == 0){
 			moveZone = SpatialNode.SpatialNodeZone.HERO;
@@ -466,9 +466,9 @@ public class ScienceHeroDirectives : DirectivePack {
 		}else{
 			SpatialNode[] moveNodes = null;
 			if(moveZone == SpatialNode.SpatialNodeZone.MID){
-				moveNodes = _curNode.ForwardNodes();
+				moveNodes = currentNode.ForwardNodes();
 			}else{
-				moveNodes = _curNode.BackwardNodes();
+				moveNodes = currentNode.BackwardNodes();
 			}
 			int index = Random.Range(0, moveNodes.Length);
 			SpatialNode node = moveNodes[index];
@@ -492,8 +492,8 @@ public class ScienceHeroDirectives : DirectivePack {
 
 			if(_vehicle != null) {
 				GameObject instance = (GameObject)Instantiate(shieldPrefab, _vehicle.transform.position, shieldPrefab.transform.rotation);
-				Shield mine = _aiManager.BindDeployable<Shield>(instance);
-				mine.AnimateShield(movenode, shieldnode);
+				Shield shield = _aiManager.BindDeployable<Shield>(instance);
+				shield.AnimateShield(movenode, shieldnode);
 
 				float waitfordirective = 0f;
 				while(waitfordirective < directive.waitAfter){
