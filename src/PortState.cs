@@ -54,12 +54,12 @@ public class PortState {
 	/// <summary>
 	/// portType and scrapCount keep their defaults, PORT and 0.
 	/// </summary>
-	public static PortState NewPortState(int port, bool update, MinionTypeDetails[] dets, int type)
+	public static PortState NewPortState(int port, bool update, MinionTypeDetails[] details, int type)
 	{
 		PortState portState = new PortState();
 		portState.portIndex=port;
 		portState.needUpdate = update;
-		portState.details = dets;
+		portState.details = details;
 		portState.selectedType = type;
 		return portState;
 	}
@@ -68,8 +68,7 @@ public class PortState {
 		// Only an index at or beyond the array length falls back to the first entry; a negative
 		// one still throws.
 		int index = selectedType < details.Length ? selectedType : 0;
-		MinionTypeDetails deets = details[index];
-		return deets;
+		return details[index];
 	}
 	public MinionTypeDetails GetTypeDetailsByIndex(int index)
 	{
