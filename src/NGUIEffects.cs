@@ -8,9 +8,6 @@ public class NGUIEffects {
 	/// </summary>
 	public static IEnumerator TypewriterSingle(UILabel label, string text, float durationBetweenCharacters, string blipType)
 	{
-    	float elapsed = 0f;
-    	int index = 0;
- 
     	// The label is cleared first, so a null text leaves it empty instead of showing the
     	// previous string.
     	label.text = string.Empty;
@@ -50,21 +47,20 @@ public class NGUIEffects {
 	/// </summary>
 	public static bool IsTypewriting(UILabel label)
 	{
-		MSTypewriterEffect mstw = label.gameObject.GetComponent<MSTypewriterEffect>();
+		MSTypewriterEffect typewriter = label.gameObject.GetComponent<MSTypewriterEffect>();
 		
-		if(!mstw)
+		if(!typewriter)
 		{
 			return false;
 		}
 		else{
-			return mstw.isActive;
+			return typewriter.isActive;
 		}
 	}
 	
 	public static IEnumerator TypewriterSingleLoop(UILabel label, string text, float durationBetweenCharacters, AudioClip clip)
 	{
     	float elapsed = 0f;
-    	int index = 0;
  
     	label.text = string.Empty;
 
