@@ -59,7 +59,7 @@ public class RepairView : PostEncounterView
 		StopCoroutine("UpgraderMessage");
 		
 		_upgraderMessage.text = string.Empty;
-		Messenger.Broadcast<int, int, int>("UpdateShipComponent", 3, 0, 0);
+		Messenger.Broadcast<int, int, int>("UpdateShipComponent", 3, (int)MothershipVehicle.MothershipUpgradeTypes.REPAIR_20, 0);
 	}
 	
 	public void SetMothershipHealth(float currentHealth, float maxHealth)
@@ -72,13 +72,13 @@ public class RepairView : PostEncounterView
 		
 		// Buckets the fraction into quarters, for example 0.3 gives ceil(1.2)-1 = 1, orange; zero
 		// or less clamps to 0, red; 1.0 gives 3, green.
-		int type = Mathf.Max(Mathf.CeilToInt(currentHealth * 4.0f) - 1, 0);
+		int healthState = Mathf.Max(Mathf.CeilToInt(currentHealth * 4.0f) - 1, 0);
 		
-		if(type == 0)
+		if(healthState == 0)
 			_wireframeSprite.color = Color.red;
-		else if(type == 1)
+		else if(healthState == 1)
 			_wireframeSprite.color = new Color(1.0f, 150.0f/255.0f, 0);
-		else if(type == 2)
+		else if(healthState == 2)
 			_wireframeSprite.color = Color.yellow;
 		else
 			_wireframeSprite.color = Color.green;
