@@ -15,15 +15,15 @@ public class ShieldMinion : MinionTypeBase {
 		_damagable = GetComponent<DamagableHitCount>();
 		sprites = GetComponentsInChildren<exSprite>();
 
-        Collider c1 = leftShield.GetComponentInChildren<Collider>();
-        Collider c2 = rightShield.GetComponentInChildren<Collider>();
+        Collider leftCollider = leftShield.GetComponentInChildren<Collider>();
+        Collider rightCollider = rightShield.GetComponentInChildren<Collider>();
         // The arms forward their collisions and damage to this minion's body.
-        c1.gameObject.AddComponent<ShieldMinionArm>();
-        c2.gameObject.AddComponent<ShieldMinionArm>();
+        leftCollider.gameObject.AddComponent<ShieldMinionArm>();
+        rightCollider.gameObject.AddComponent<ShieldMinionArm>();
 
         // Otherwise the arm colliders would collide with the minion's own body.
-        Physics.IgnoreCollision(c2, GetComponent<Collider>(), true);
-        Physics.IgnoreCollision(c1, GetComponent<Collider>(), true);
+        Physics.IgnoreCollision(rightCollider, GetComponent<Collider>(), true);
+        Physics.IgnoreCollision(leftCollider, GetComponent<Collider>(), true);
 
         _damagable.DamageCallback.Add(OnDamage);
 	}

@@ -43,17 +43,17 @@ using UnityEngine;
 		}
 	
 		MinionBaseVehicle angled(float angle, Vector3 inheritedVelocity) {
-			float r = angle * Mathf.Deg2Rad;
+			float radians = angle * Mathf.Deg2Rad;
 			
 			Vector3 forward = transform.forward;
 			
-			float cos = Mathf.Cos(r);
-			float sinn = Mathf.Sin(r);
+			float cos = Mathf.Cos(radians);
+			float sin = Mathf.Sin(radians);
 			
 			// Rotates forward about the z axis in the plane. At 45 degrees, (1,0,0) becomes about
 			// (0.707, 0.707, 0).
-			float outX = forward.x * cos - forward.y * sinn;
-			float outy = forward.x * sinn + forward.y * cos;
+			float outX = forward.x * cos - forward.y * sin;
+			float outy = forward.x * sin + forward.y * cos;
 			
 			MinionPhysicsVehicle go = Instantiate(splitMinionPrefab) as MinionPhysicsVehicle;
 			
@@ -93,32 +93,32 @@ using UnityEngine;
 		public override void OnPathEnd() {
 			Vector3 inheritedVelocity = _vehicle.LastVelocity();
 			MinionBaseVehicle mid = this.mid(inheritedVelocity);
-			MinionBaseVehicle f = this.angled(45, inheritedVelocity);
-			MinionBaseVehicle g = this.angled(-45, inheritedVelocity);
+			MinionBaseVehicle left = this.angled(45, inheritedVelocity);
+			MinionBaseVehicle right = this.angled(-45, inheritedVelocity);
 	
 			// All copies spawn at one point, so they must ignore each other and the parent, or
 			// they would collide at once.
-			Physics.IgnoreCollision(mid.GetComponent<Collider>(), f.GetComponent<Collider>());
-			Physics.IgnoreCollision(mid.GetComponent<Collider>(), g.GetComponent<Collider>());
-			Physics.IgnoreCollision(f.GetComponent<Collider>(), g.GetComponent<Collider>());
+			Physics.IgnoreCollision(mid.GetComponent<Collider>(), left.GetComponent<Collider>());
+			Physics.IgnoreCollision(mid.GetComponent<Collider>(), right.GetComponent<Collider>());
+			Physics.IgnoreCollision(left.GetComponent<Collider>(), right.GetComponent<Collider>());
 	
-			Physics.IgnoreCollision(GetComponent<Collider>(), g.GetComponent<Collider>());
-			Physics.IgnoreCollision(GetComponent<Collider>(), f.GetComponent<Collider>());
+			Physics.IgnoreCollision(GetComponent<Collider>(), right.GetComponent<Collider>());
+			Physics.IgnoreCollision(GetComponent<Collider>(), left.GetComponent<Collider>());
 			Physics.IgnoreCollision(GetComponent<Collider>(), mid.GetComponent<Collider>());
 	
 			// The order must match the forwards passed to GetTargets, because index i pairs a copy
 			// with its target.
-			MinionBaseVehicle[] minions = new MinionBaseVehicle[]{f, mid, g};
+			MinionBaseVehicle[] minions = new MinionBaseVehicle[]{left, mid, right};
 	
 			Transform[] targets = GetTargets(new Vector3[]{
-				f.transform.forward,
+				left.transform.forward,
 				mid.transform.forward,
-				g.transform.forward
+				right.transform.forward
 			});
 
 	        for (var i = 0; i < minions.Length; i++) {
-	            SeekerMinion mb = (SeekerMinion)minions[i].UpdateMinionType<SeekerMinion>();
-				mb.SetTarget(targets[i]);
+	            SeekerMinion seeker = (SeekerMinion)minions[i].UpdateMinionType<SeekerMinion>();
+				seeker.SetTarget(targets[i]);
 	        }
 	
 			_vehicle.CleanupAndDestroy(transform.position, false, MinionPhysicsVehicle.DestructionType.SPLIT);
