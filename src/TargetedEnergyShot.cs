@@ -57,10 +57,10 @@ public class TargetedEnergyShot : TargetedShot
         DarkTonic.MasterAudio.MasterAudio.PlaySound("sci_laser");
 
         //FLASH
-        Vector3 mulletPos = _muzzlePoint.position;
-        mulletPos.z = -2.5f;
-        GameObject mf = (GameObject)Instantiate(muzzleFlash, mulletPos, muzzleFlash.transform.localRotation);
-        mf.transform.parent = this.transform;
+        Vector3 muzzlePos = _muzzlePoint.position;
+        muzzlePos.z = -2.5f;
+        GameObject flash = (GameObject)Instantiate(muzzleFlash, muzzlePos, muzzleFlash.transform.localRotation);
+        flash.transform.parent = this.transform;
 
         while (elapsed < duration)
         {
@@ -80,10 +80,10 @@ public class TargetedEnergyShot : TargetedShot
                 {
                     RaycastHit hit = hits[i];
 
-                    MinionPhysicsVehicle mbv = hit.collider.GetComponent<MinionPhysicsVehicle>();
-                    if (mbv != null)
+                    MinionPhysicsVehicle minion = hit.collider.GetComponent<MinionPhysicsVehicle>();
+                    if (minion != null)
                     {
-                        mbv.StopFollowPath(true);
+                        minion.StopFollowPath(true);
                     }
 
                     Damagable dam = hit.collider.GetComponentInParent<Damagable>();

@@ -18,8 +18,8 @@ public class TargetedShot : LaserProjectile
 			
 			GameObject newProjectile = GameObject.Instantiate(_projectilePrefab) as GameObject;
 
-			HeroSingleShot hss = newProjectile.GetComponent<HeroSingleShot>();
-			hss.damageAmt = damageAmt;
+			HeroSingleShot singleShot = newProjectile.GetComponent<HeroSingleShot>();
+			singleShot.damageAmt = damageAmt;
 			
 			newProjectile.transform.forward = targetForward;
 			

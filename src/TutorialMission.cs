@@ -5,9 +5,9 @@ public class TutorialMission : MonoBehaviour {
 	void Awake() {
 		GameObject.Find("LEVEL_BG").GetComponent<Background>().layer0moveSpeed = 1;
 
-		MothershipVehicle mv = GameObject.Find("Mothership").GetComponent<MothershipVehicle>();
+		MothershipVehicle mothership = GameObject.Find("Mothership").GetComponent<MothershipVehicle>();
 
-		mv.AddScrap(1000);
+		mothership.AddScrap(1000);
 
 		// Sets three ship components. What the two numbers mean is defined by the listeners.
 		Messenger.Broadcast("UpdateShipComponent", 0, 1, 2); //SPLIT
