@@ -22,15 +22,15 @@ public class UpgradeMenuItem : UpgradeTree {
 	{
 		_button = GetComponent<UIButton>();
 		
-		foreach(UILabel l in GetComponentsInChildren<UILabel>())
+		foreach(UILabel label in GetComponentsInChildren<UILabel>())
 		{
-			if(l.name == "Title")
+			if(label.name == "Title")
 			{
-				_title = l;
+				_title = label;
 			}
-			else if (l.name == "State")
+			else if (label.name == "State")
 			{
-				_state = l;
+				_state = label;
 			}
 		}
 		

@@ -114,20 +114,20 @@ public class UpgradeWireframe : MonoBehaviour
 
     void DrawConnectionForPort(int portIndex)
     {
-        VectorLine l = lines[portIndex];
-        if (l == null)
+        VectorLine line = lines[portIndex];
+        if (line == null)
         {
-            l = new VectorLine("wireframe_connector_guide", new Vector3[] { Vector3.zero, Vector3.zero }, m_LineMaterial, 3f, LineType.Continuous);
-            l.Draw3D();
+            line = new VectorLine("wireframe_connector_guide", new Vector3[] { Vector3.zero, Vector3.zero }, m_LineMaterial, 3f, LineType.Continuous);
+            line.Draw3D();
 
-            l.vectorObject.transform.localPosition = Vector3.zero;
+            line.vectorObject.transform.localPosition = Vector3.zero;
             // Placed under this object's parent and on UILayer so it renders with the UI.
-            l.vectorObject.transform.parent = transform.parent;
-            l.vectorObject.layer = LayerMask.NameToLayer("UILayer");
+            line.vectorObject.transform.parent = transform.parent;
+            line.vectorObject.layer = LayerMask.NameToLayer("UILayer");
 
-            lines[portIndex] = l;
+            lines[portIndex] = line;
         }
-        l.active = true;
+        line.active = true;
     }
 
     public void OnPortChange(int index)

@@ -30,21 +30,21 @@ public class UpgraderCircle : MonoBehaviour {
 	
 	void Awake()
 	{
-		foreach(UISprite c in GetComponentsInChildren<UISprite>())
+		foreach(UISprite sprite in GetComponentsInChildren<UISprite>())
 		{
 			// GetComponentsInChildren includes this object, so the background is whichever sprite
 			// shares its name.
-			if(c.name == gameObject.name)
+			if(sprite.name == gameObject.name)
 			{
-				_background = c;
+				_background = sprite;
 			}
-			else if (c.name == "Ring")
+			else if (sprite.name == "Ring")
 			{
-				_ring = c;
+				_ring = sprite;
 			}
-			else if (c.name == "Icon")
+			else if (sprite.name == "Icon")
 			{
-				_minionType = c;
+				_minionType = sprite;
 			}
 		}
 		

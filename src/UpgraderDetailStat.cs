@@ -44,14 +44,14 @@ public class UpgraderDetailStat : MonoBehaviour {
 		_to.text = to.ToString(); 
 		
 		// CompareTo gives -1 when the value rises, 0 when equal, 1 when it falls.
-		int good = from.CompareTo(to);
+		int comparison = from.CompareTo(to);
 		// For RELOAD a lower value is better, so the evaluation is flipped.
-		int evaluation = type == "RELOAD" ? good * -1 : good;
+		int evaluation = type == "RELOAD" ? comparison * -1 : comparison;
 		
 		Vector3 scale = _direction.transform.localScale;
 		// A rise sets y to 1, a fall to -1 (flipped), equal to 0. For example 2 to 5 scores green,
 		// or red for RELOAD.
-		scale.y = good * -1;
+		scale.y = comparison * -1;
 		_direction.transform.localScale = scale;
 		
 		_direction.color = evaluation < 0.0f? Color.green : Color.red;

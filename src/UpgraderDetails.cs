@@ -24,8 +24,7 @@ public class UpgraderDetails : MonoBehaviour {
     /// </summary>
     void Awake() {
         // Cache components
-        UILabel[] _labels = gameObject.GetComponentsInChildren<UILabel>();
-        foreach (UILabel label in _labels) {
+        foreach (UILabel label in gameObject.GetComponentsInChildren<UILabel>()) {
             if (label.name == "Title") {
                 _title = label;
             } else if (label.name == "Description") {
@@ -40,8 +39,7 @@ public class UpgraderDetails : MonoBehaviour {
                 _upgraderMessage.text = string.Empty;
             }
         }
-        UIButton[] _buttons = gameObject.GetComponentsInChildren<UIButton>();
-        foreach (UIButton button in _buttons) {
+        foreach (UIButton button in gameObject.GetComponentsInChildren<UIButton>()) {
             if (button.name == "UpgradeButton") {
                 _upgraderButton = button;
             }
