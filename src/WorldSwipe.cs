@@ -10,7 +10,7 @@ public class WorldSwipe : MonoBehaviour
     void OnDrag(Vector2 delta)
     {
 
-        SetVelocity(delta.x);
+        RotateWorld(delta.x);
 
         // While dragging, the delta turns the world directly and is kept as the spin to coast on
         // after release.
@@ -29,7 +29,7 @@ public class WorldSwipe : MonoBehaviour
             // The spin decays by ten percent per frame, so it depends on frame rate. A spin of 5
             // drops under 0.1 after about 38 frames.
             velocity *= 0.9f;
-            SetVelocity(velocity);
+            RotateWorld(velocity);
         }
 
         // The zero check makes the snap run once per stop rather than every frame, and only once
@@ -61,14 +61,12 @@ public class WorldSwipe : MonoBehaviour
         }
     }
 
-    private void SetVelocity(float vel)
+    private void RotateWorld(float degrees)
     {
         Vector3 rotation = worldContainer.transform.eulerAngles;
 
         // The delta is subtracted, so a rightward drag lowers the y angle.
-        float newR = rotation.y - vel;
-
-        rotation.y = newR;
+        rotation.y -= degrees;
         
         worldContainer.transform.eulerAngles = rotation;
     }
