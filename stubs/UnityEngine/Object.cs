@@ -74,7 +74,7 @@ namespace UnityEngine
 				map[c] = nc;
 			}
 			var t = src.transform;
-			go.transform._lp = t._lp; go.transform._lr = t._lr; go.transform._ls = t._ls;
+			go.transform._localPosition = t._localPosition; go.transform._localRotation = t._localRotation; go.transform._localScale = t._localScale;
 			foreach (var ch in t._children)
 			{
 				var cg = CopyTree(ch.gameObject, map);

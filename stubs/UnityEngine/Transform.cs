@@ -6,9 +6,9 @@ namespace UnityEngine
 {
 	public class Transform : Component, IEnumerable
 	{
-		internal Vector3 _lp;
-		internal Quaternion _lr = Quaternion.identity;
-		internal Vector3 _ls = Vector3.one;
+		internal Vector3 _localPosition;
+		internal Quaternion _localRotation = Quaternion.identity;
+		internal Vector3 _localScale = Vector3.one;
 		internal Transform _parent;
 		internal readonly List<Transform> _children = new List<Transform>();
 
@@ -27,7 +27,7 @@ namespace UnityEngine
 			{
 				position = pos; rotation = rot;
 				Vector3 ps = p != null ? p.lossyScale : Vector3.one;
-				_ls = new Vector3(Div(sc.x, ps.x), Div(sc.y, ps.y), Div(sc.z, ps.z));
+				_localScale = new Vector3(Div(sc.x, ps.x), Div(sc.y, ps.y), Div(sc.z, ps.z));
 			}
 			Engine.Sync(gameObject);
 		}
@@ -52,23 +52,23 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Vector3 localPosition { get { return _lp; } set { _lp = value; } }
-		public Quaternion localRotation { get { return _lr; } set { _lr = value.Normalized(); } }
-		public Vector3 localScale { get { return _ls; } set { _ls = value; } }
-		public Vector3 localEulerAngles { get { return _lr.eulerAngles; } set { _lr = Quaternion.Euler(value); } }
+		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
+		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value.Normalized(); } }
+		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
+		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
-			get { return _parent == null ? _lp : _parent.TransformPoint(_lp); }
-			set { _lp = _parent == null ? value : _parent.InverseTransformPoint(value); }
+			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+			set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation
 		{
-			get { return _parent == null ? _lr : _parent.rotation * _lr; }
-			set { _lr = (_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value).Normalized(); }
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { _localRotation = (_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value).Normalized(); }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return _parent == null ? _ls : Vector3.Scale(_parent.lossyScale, _ls); } }
+		public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
@@ -76,14 +76,14 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			var v = _lp + _lr * Vector3.Scale(_ls, p);
+			var v = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
 			return _parent == null ? v : _parent.TransformPoint(v);
 		}
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (_parent != null) p = _parent.InverseTransformPoint(p);
-			var v = Quaternion.Inverse(_lr) * (p - _lp);
-			return new Vector3(Div(v.x, _ls.x), Div(v.y, _ls.y), Div(v.z, _ls.z));
+			var v = Quaternion.Inverse(_localRotation) * (p - _localPosition);
+			return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
