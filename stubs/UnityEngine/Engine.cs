@@ -53,7 +53,7 @@ namespace UnityEngine
 				_coroutines.RemoveAll(c => c._done);
 			}
 			finally { _inFrame = false; }
-			if (_pendingLevel != null) { var l = _pendingLevel; _pendingLevel = null; LoadLevel(l); }
+			if (_pendingLevel != null) { var level = _pendingLevel; _pendingLevel = null; LoadLevel(level); }
 		}
 
 		// Makes a root object a prefab: out of the scene (never woken, found or updated, kept across
@@ -163,7 +163,7 @@ namespace UnityEngine
 				Disable(go);
 				Kill(go);
 			}
-			else if (o is Transform t) Debug.LogError("Destroying the transform component is not allowed.");
+			else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
 			else if (o is Component c)
 			{
 				if (c is Behaviour b && b._enableSent) { b._enableSent = false; Send(b, "OnDisable", null); }
@@ -252,11 +252,11 @@ namespace UnityEngine
 				if (w != null && !w._done && w._owner && w._owner.gameObject.activeInHierarchy) Step(w);
 				return;
 			}
-			var y = c._routine.Current;
-			c._wait = y;
-			if (y is WaitForSeconds ws) c._until = Time._time + ws._seconds;
-			else if (y is IEnumerator ie && !(y is Coroutine)) y = c._wait = c._owner.StartCoroutine(ie);
-			if (y is Coroutine child) { if (child._done) c._wait = null; else child._waiter = c; }
+			var yielded = c._routine.Current;
+			c._wait = yielded;
+			if (yielded is WaitForSeconds ws) c._until = Time._time + ws._seconds;
+			else if (yielded is IEnumerator ie && !(yielded is Coroutine)) yielded = c._wait = c._owner.StartCoroutine(ie);
+			if (yielded is Coroutine child) { if (child._done) c._wait = null; else child._waiter = c; }
 		}
 
 		// After Update: resumes coroutines that yielded null (or anything else) in an earlier frame,

@@ -169,8 +169,7 @@ namespace UnityEngine
 
 		public static int NameToLayer(string layerName)
 		{
-			int i = string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(_names, layerName);
-			return i;
+			return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(_names, layerName);
 		}
 	}
 

@@ -136,8 +136,8 @@ namespace UnityEngine
 			if (data[0] != 0xFF || data[1] != 0xD8) return false;
 			for (int i = 2; i + 9 < data.Length && data[i] == 0xFF; i += 2 + (data[i + 2] << 8 | data[i + 3]))
 			{
-				int m = data[i + 1];
-				if (m >= 0xC0 && m <= 0xCF && m != 0xC4 && m != 0xC8 && m != 0xCC)
+				int marker = data[i + 1];
+				if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
 				{
 					height = data[i + 5] << 8 | data[i + 6]; width = data[i + 7] << 8 | data[i + 8];
 					return true;
@@ -155,14 +155,14 @@ namespace UnityEngine
 			foreach (var t in textures) { w += t.width + padding; h = Math.Max(h, t.height); }
 			var rects = new Rect[textures.Length];
 			if (w <= 0 || h <= 0) return rects;
-			float k = Math.Min(1f, Math.Min((float)maximumAtlasSize / w, (float)maximumAtlasSize / h));
-			width = Mathf.RoundToInt(w * k); height = Mathf.RoundToInt(h * k);
+			float scale = Math.Min(1f, Math.Min((float)maximumAtlasSize / w, (float)maximumAtlasSize / h));
+			width = Mathf.RoundToInt(w * scale); height = Mathf.RoundToInt(h * scale);
 			float x = 0f;
 			for (int i = 0; i < textures.Length; i++)
 			{
-				float tw = Mathf.Round(textures[i].width * k), th = Mathf.Round(textures[i].height * k);
+				float tw = Mathf.Round(textures[i].width * scale), th = Mathf.Round(textures[i].height * scale);
 				rects[i] = new Rect(x / width, 0f, tw / width, th / height);
-				x += tw + padding * k;
+				x += tw + padding * scale;
 			}
 			return rects;
 		}
