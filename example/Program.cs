@@ -87,21 +87,21 @@ public static class Program
 
 	public static bool Command(string line)
 	{
-		string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		if (w.Length == 0 || w[0].StartsWith("#"))
+		string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
 		{
 			return true;
 		}
 		Console.WriteLine("> " + line.Trim());
 		try
 		{
-			switch (w[0])
+			switch (words[0])
 			{
 				case "wait":
-					Wait(Number(w[1]));
+					Wait(Number(words[1]));
 					return true;
 				case "tap":
-					GameObject go = Find(string.Join(" ", w, 1, w.Length - 1));
+					GameObject go = Find(string.Join(" ", words, 1, words.Length - 1));
 					if (go != null)
 					{
 						UICamera.Click(go);
@@ -109,18 +109,18 @@ public static class Program
 					return true;
 				case "drag":
 					List<Vector2> points = new List<Vector2>();
-					for (int i = 1; i + 1 < w.Length; i += 2)
+					for (int i = 1; i + 1 < words.Length; i += 2)
 					{
-						points.Add(new Vector2(Number(w[i]), Number(w[i + 1])));
+						points.Add(new Vector2(Number(words[i]), Number(words[i + 1])));
 					}
 					Drag(points);
 					return true;
 				case "slide":
-					GameObject slider = Find(string.Join(" ", w, 1, w.Length - 2));
+					GameObject slider = Find(string.Join(" ", words, 1, words.Length - 2));
 					UIProgressBar bar = slider != null ? slider.GetComponent<UIProgressBar>() : null;
 					if (bar != null)
 					{
-						bar.value = Number(w[w.Length - 1]);
+						bar.value = Number(words[words.Length - 1]);
 					}
 					return true;
 				case "show":
