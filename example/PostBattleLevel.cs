@@ -15,10 +15,10 @@ public static partial class Levels
 	/// <summary>The post-battle sprites of the UI atlas: blank, with sizes.</summary>
 	static void PostBattleSprites(UIAtlas atlas)
 	{
-		foreach (string name in new string[] { "panel:512:384", "circle:80:80", "ring:80:80", "arrow:24:24", "wireframe:256:256", "bar:200:20", "dead:128:64" })
+		foreach (string sprite in new string[] { "panel:512:384", "circle:80:80", "ring:80:80", "arrow:24:24", "wireframe:256:256", "bar:200:20", "dead:128:64" })
 		{
-			string[] s = name.Split(':');
-			atlas.spriteList.Add(new UISpriteData { name = s[0], width = int.Parse(s[1]), height = int.Parse(s[2]) });
+			string[] parts = sprite.Split(':');
+			atlas.spriteList.Add(new UISpriteData { name = parts[0], width = int.Parse(parts[1]), height = int.Parse(parts[2]) });
 		}
 		foreach (string quality in new string[] { "nes", "snes", "ms" })
 		{

@@ -24,10 +24,10 @@ public static partial class Levels
 			if (!_qualityAtlases[i])
 			{
 				_qualityAtlases[i] = Prefab(Qualities[i]).AddComponent<UIAtlas>();
-				foreach (string s in new[] { "hero-health:10", "ship-health:300", "scrap:32" })
+				foreach (string sprite in new[] { "hero-health:10", "ship-health:300", "scrap:32" })
 				{
-					string[] w = s.Split(':');
-					_qualityAtlases[i].spriteList.Add(new UISpriteData { name = w[0], width = int.Parse(w[1]), height = 32 });
+					string[] parts = sprite.Split(':');
+					_qualityAtlases[i].spriteList.Add(new UISpriteData { name = parts[0], width = int.Parse(parts[1]), height = 32 });
 				}
 			}
 			Resources.Register("Atlases/" + Qualities[i], _qualityAtlases[i].gameObject);
