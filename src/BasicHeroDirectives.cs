@@ -220,7 +220,7 @@ public class BasicHeroDirectives : DirectivePack
         if (_vehicle != null && spatialNode != null)
         {
             SpatialNode shieldnode = spatialNode[1];
-            SpatialNode minenode = _aiManager.GetFarNode(_aiManager.FindSpotForMine2());
+            SpatialNode minenode = _aiManager.GetFarNode(_aiManager.FindFreeFarSlot());
 
             Vector3 startPosition = _vehicle.transform.position;
             var startDistance = Vector3.Distance(startPosition, movenode.transform.position);

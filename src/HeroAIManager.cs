@@ -148,13 +148,13 @@ public class HeroAIManager : MonoBehaviour
 		return new SpatialNode[2];
 	}
 
-	public SpatialNode FindSpotInZone2(SpatialNode.SpatialNodeZone zone){
+	public SpatialNode FindNodeInZone(SpatialNode.SpatialNodeZone zone){
 		if(zone == SpatialNode.SpatialNodeZone.HERO){
 			return FindSpotForHero()[0];
 		}else if(zone == SpatialNode.SpatialNodeZone.MID){
-			return GetMidNode(FindSpotForShield2());
+			return GetMidNode(FindFreeMidSlot());
 		}else if(zone == SpatialNode.SpatialNodeZone.FAR){
-			return GetFarNode(FindSpotForMine2());
+			return GetFarNode(FindFreeFarSlot());
 		}
 		return new SpatialNode();
 	}
@@ -389,7 +389,7 @@ public class HeroAIManager : MonoBehaviour
 	/// <summary>
 	/// Returns the index of a free shield slot, or -1 when all are full (GetMidNode gives null for it).
 	/// </summary>
-	public int FindSpotForShield2(){
+	public int FindFreeMidSlot(){
 
 		int randomStart = Random.Range(0, shieldNodes.Length);
 		int nodeTries = randomStart;
@@ -409,7 +409,7 @@ public class HeroAIManager : MonoBehaviour
 	/// <summary>
 	/// Returns the index of a free far slot, or -1 when all are full (GetFarNode gives null for it).
 	/// </summary>
-	public int FindSpotForMine2(){
+	public int FindFreeFarSlot(){
 		
 		int randomStart = Random.Range(0, mineNodes.Length);
 		int nodeTries = randomStart;

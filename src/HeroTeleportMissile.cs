@@ -45,7 +45,7 @@ public class HeroTeleportMissile : Deployable
         if(startNode.GetZone() == SpatialNode.SpatialNodeZone.HERO)
         {
             //Go to MID spaces
-            SpatialNode mid1 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.MID);
+            SpatialNode mid1 = _aiManager.FindNodeInZone(SpatialNode.SpatialNodeZone.MID);
             // With no MID spot free the missile teleports out from its start node.
             if(mid1 == null)
                 mid1 = startNode;
@@ -53,14 +53,14 @@ public class HeroTeleportMissile : Deployable
 
             // A null second pick means no other MID spot was free, so the missile teleports out
             // from where it already is.
-            SpatialNode mid2 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.MID);
+            SpatialNode mid2 = _aiManager.FindNodeInZone(SpatialNode.SpatialNodeZone.MID);
 
             //IF only 1 spot available, Mid1 and Mid2 will be the same
             if(mid2 == null)
                 mid2 = mid1;
 
             //Teleport to Far
-            SpatialNode far1 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.FAR);
+            SpatialNode far1 = _aiManager.FindNodeInZone(SpatialNode.SpatialNodeZone.FAR);
             // With no FAR spot free it teleports straight at the mothership.
             if(far1 == null)
                 far1 = mothershipNode;
@@ -69,7 +69,7 @@ public class HeroTeleportMissile : Deployable
             // actual position.
             yield return StartCoroutine (MoveFromTo(mid2, far1));
 
-            SpatialNode far2 = _aiManager.FindSpotInZone2(SpatialNode.SpatialNodeZone.FAR);
+            SpatialNode far2 = _aiManager.FindNodeInZone(SpatialNode.SpatialNodeZone.FAR);
 
             //IF only 1 spot available, Far1 and Far2 will be the same
             if(far2 == null)

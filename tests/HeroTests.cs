@@ -116,8 +116,8 @@ public class HeroTests {
 			Assert.Equal(new[] { ai.GetMidNode(1), ai.GetMidNode(0) }, ai.GetFarNode(3).BackwardNodes());
 			foreach (SpatialNode node in ai.GetMidNodes()) node.SetObject(Host.Hero);
 			foreach (SpatialNode node in ai.GetFarNodes()) node.SetObject(Host.Hero);
-			Assert.Null(ai.FindSpotInZone2(SpatialNode.SpatialNodeZone.MID));
-			Assert.Null(ai.FindSpotInZone2(SpatialNode.SpatialNodeZone.FAR));
+			Assert.Null(ai.FindNodeInZone(SpatialNode.SpatialNodeZone.MID));
+			Assert.Null(ai.FindNodeInZone(SpatialNode.SpatialNodeZone.FAR));
 		}
 	}
 
