@@ -12,11 +12,11 @@ public class DebrisParticleEffect : MonoBehaviour {
 	/// <summary>
 	/// Must run before the first LateUpdate, which reads _system and colors.
 	/// </summary>
-	public void DoIt(float speed, Color32[] inColors)
+	public void Play(float speed, Color32[] inColors)
 	{
 		colors = inColors;
 		var newPosition = transform.position;
-		newPosition.z = -2.5f;
+		newPosition.z = LayerManager._5;
 		transform.position = newPosition;
 
 		_system = GetComponent<ParticleSystem>();

@@ -408,7 +408,7 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 			// z is flattened so the debris stays in the 2D plane.
 			forw.z = 0.0f;
 			dEffect.transform.forward = forw;
-			dEffect.DoIt(maxSpeed, other.colors);
+			dEffect.Play(maxSpeed, other.colors);
 		}
 	}
 	
@@ -425,7 +425,7 @@ public class MinionPhysicsVehicle : MinionBaseVehicle
 			Vector3 forw = transform.forward;
 			forw.z = 0.0f;
 			dEffect.transform.forward = forw;
-			dEffect.DoIt(maxSpeed, _damagable.colors);
+			dEffect.Play(maxSpeed, _damagable.colors);
 		}
 	}
 	
