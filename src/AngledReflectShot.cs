@@ -18,7 +18,7 @@ public class AngledReflectShot : LaserProjectile
         //FIX FOR 3D, since lasers are moving through asteorids, just MOVE THE STUPID ZED POS TO FRONT
 
         Vector3 pos = _transform.position;
-        pos.z = -2f;
+        pos.z = LayerManager._4;
         _transform.position = pos;
     }
 
@@ -55,7 +55,7 @@ public class AngledReflectShot : LaserProjectile
 
                 //FIX FOR 3D, since lasers are moving through asteorids, just MOVE THE STUPID ZED POS TO FRONT
                 Vector3 pos = _muzzlePoint.position;
-                pos.z = -2f;
+                pos.z = LayerManager._4;
                 newProjectile.transform.position = pos;
 			}
 
@@ -88,7 +88,7 @@ public class AngledReflectShot : LaserProjectile
 
                 //FIX FOR 3D, since lasers are moving through asteorids, just MOVE THE STUPID ZED POS TO FRONT
                 Vector3 pos = _muzzlePoint.position;
-                pos.z = -2f;
+                pos.z = LayerManager._4;
 				newProjectile.transform.position = pos;
 
 			}

@@ -26,7 +26,7 @@ public class AngledTripleShot :LaserProjectile{
                 bullet.GetComponent<Rigidbody>().drag = 0;
                 bullet.transform.parent = _transform;
                 Vector3 pos = _muzzlePoint.position;
-                pos.z = -2;
+                pos.z = LayerManager._4;
                 bullet.transform.position = pos;
             }
             if (left)
@@ -51,7 +51,7 @@ public class AngledTripleShot :LaserProjectile{
                 bullet.GetComponent<Rigidbody>().velocity = new Vector3(X1, Z1,0)*1000f;
                 bullet.GetComponent<Rigidbody>().drag = 0;
                 Vector3 pos = _muzzlePoint.position;
-                pos.z = -2;
+                pos.z = LayerManager._4;
                 bullet.transform.position = pos;
             }
             if (right)
@@ -77,7 +77,7 @@ public class AngledTripleShot :LaserProjectile{
                 bullet.GetComponent<Rigidbody>().drag = 0;
                 bullet.transform.parent = _transform;
                 Vector3 pos = _muzzlePoint.position;
-                pos.z = -2;
+                pos.z = LayerManager._4;
                 bullet.transform.position = pos;
             }
             return true;

@@ -37,7 +37,7 @@ public class CenterDoubleShot : LaserProjectile
 
 			//FIX FOR 3D, since lasers are moving through asteorids, just MOVE THE STUPID ZED POS TO FRONT
 			Vector3 pos = _muzzlePoint.position;
-			pos.z = -2f;
+			pos.z = LayerManager._4;
 			newProjectile.transform.position = pos;
 			
 			// The prefab must carry HeroSingleShot or this throws.

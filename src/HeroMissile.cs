@@ -59,7 +59,7 @@ public class HeroMissile : Deployable
             if (missileExplosionPrefab != null)
             {
                 Vector3 pos = transform.position;
-                pos.z = -2.5f;
+                pos.z = LayerManager._5;
 
                 Instantiate(missileExplosionPrefab, pos, missileExplosionPrefab.transform.rotation);
             }
@@ -143,7 +143,7 @@ public class HeroMissile : Deployable
                 mothership.EnablePorts(false, MothershipVehicle.PortStatus.DISABLED);
 
                 Vector3 pos = mothership.transform.position;
-                Instantiate(missileEffectPrefab, new Vector3(pos.x,pos.y,-1.8f), missileEffectPrefab.transform.rotation);
+                Instantiate(missileEffectPrefab, new Vector3(pos.x,pos.y,LayerManager._3_5), missileEffectPrefab.transform.rotation);
 
                 foreach(Port port in mothership.ports)
                 {
@@ -151,7 +151,7 @@ public class HeroMissile : Deployable
                     {
                         Vector3 minionPos = port.portedMinion.transform.position;
 
-                        GameObject effect = (GameObject)Instantiate(missileEffectPrefab, new Vector3(minionPos.x,minionPos.y,-1.8f), missileEffectPrefab.transform.rotation);
+                        GameObject effect = (GameObject)Instantiate(missileEffectPrefab, new Vector3(minionPos.x,minionPos.y,LayerManager._3_5), missileEffectPrefab.transform.rotation);
                         effect.transform.parent = port.portedMinion.transform;
                         effect.GetComponent<exSprite>().scale = new Vector2(2, 2);
                         effect.GetComponent<EffectTime>().playDuration = 3.0f;

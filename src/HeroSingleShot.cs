@@ -46,7 +46,7 @@ public class HeroSingleShot : LaserProjectile
             {
                 Vector3 pos = transform.position;
                 // Pushed to z -2.5 so the explosion draws in front of the play plane.
-                pos.z = -2.5f;
+                pos.z = LayerManager._5;
 
                 GameObject instance = (GameObject)Instantiate(_explodeEffect, pos, _explodeEffect.transform.rotation);
                 instance.transform.up = transform.forward;

@@ -54,7 +54,7 @@ public class HeroVehicle : Vehicle
 		if(_aiManager != null)
 		{
 			Vector3 newPos = this.transform.position;
-			newPos.z = -1.5f;
+			newPos.z = LayerManager._3;
 			this.transform.position = newPos;
 		}
 	}

@@ -56,21 +56,21 @@ public class IKTest : MonoBehaviour {
 				Vector3 p = s.transform.position;
 				// Fixed depths keep joints (-1.8) in front of bones (-1.5), with the END sprite at
 				// -1.
-				p.z = -1.5f;
+				p.z = LayerManager._3;
 				s.transform.position = p;
 			}
 			
 			else if(s.name.Contains("Joint"))
 			{
 				Vector3 p = s.transform.position;
-				p.z = -1.8f;
+				p.z = LayerManager._3_5;
 				s.transform.position = p;
 			}
 			
 			else if(s.name == "END")
 			{
 				Vector3 p = s.transform.position;
-				p.z = -1f;
+				p.z = LayerManager._2;
 				s.transform.position = p;
 			}
 		}

@@ -722,7 +722,7 @@ public class MissionManager : MonoBehaviour
 			if (elapsed > explodeInterval * completedExplosions){
 				// The 30-unit inset keeps explosions off the rightmost strip of the collider
 				// bounds; z -1.8 places them in front of the ship.
-				Vector3 worldPt = new Vector3(UnityEngine.Random.Range(mothership.GetComponent<Collider>().bounds.min.x, mothership.GetComponent<Collider>().bounds.max.x - 30f), UnityEngine.Random.Range(mothership.GetComponent<Collider>().bounds.min.y, mothership.GetComponent<Collider>().bounds.max.y), -1.8f);
+				Vector3 worldPt = new Vector3(UnityEngine.Random.Range(mothership.GetComponent<Collider>().bounds.min.x, mothership.GetComponent<Collider>().bounds.max.x - 30f), UnityEngine.Random.Range(mothership.GetComponent<Collider>().bounds.min.y, mothership.GetComponent<Collider>().bounds.max.y), LayerManager._3_5);
 				Instantiate(mothershipExplosionPrefab, worldPt, mothershipExplosionPrefab.transform.rotation);
 				completedExplosions++;
 

@@ -45,7 +45,7 @@ public class MothershipVehicle : Vehicle {
 
         portStatus = PortStatus.OFF;
 		Vector3 pos = transform.position;
-		pos.z = -0.5f;
+		pos.z = LayerManager._1;
 		transform.position = pos;
 
 		//PortState

@@ -222,7 +222,7 @@ public class ScienceHeroDirectives : DirectivePack {
 					foreach(Collider c in hits){
 						if(c != null){
 							// The minions take the vehicle's old position, with z forced to -1.5.
-							c.transform.position = new Vector3(oldPos.x, oldPos.y, -1.5f);
+							c.transform.position = new Vector3(oldPos.x, oldPos.y, LayerManager._3);
 						}
 					}
 				

@@ -58,7 +58,7 @@ public class TargetedEnergyShot : TargetedShot
 
         //FLASH
         Vector3 muzzlePos = _muzzlePoint.position;
-        muzzlePos.z = -2.5f;
+        muzzlePos.z = LayerManager._5;
         GameObject flash = (GameObject)Instantiate(muzzleFlash, muzzlePos, muzzleFlash.transform.localRotation);
         flash.transform.parent = this.transform;
 
@@ -119,7 +119,7 @@ public class TargetedEnergyShot : TargetedShot
         // A miss leaves surface at defaults, so the impact spawns at the origin facing zero.
         Physics.Raycast(_muzzlePoint.position, (_target.position - _muzzlePoint.position).normalized, out surface, Mathf.Infinity, 1 << LayerMask.NameToLayer("Mothership"));
         Vector3 pos = surface.point;
-        pos.z = -1.5f;
+        pos.z = LayerManager._3;
         GameObject impact = (GameObject)Instantiate(mothershipImpactPrefab, pos, mothershipImpactPrefab.transform.localRotation);
 
 

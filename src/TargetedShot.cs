@@ -35,7 +35,7 @@ public class TargetedShot : LaserProjectile
 
 			//FIX FOR 3D, since lasers are moving through asteorids, just MOVE THE STUPID ZED POS TO FRONT
 			Vector3 pos = _muzzlePoint.transform.position;
-			pos.z = -2f;
+			pos.z = LayerManager._4;
 			newProjectile.transform.position = pos;
 
             return true;
