@@ -65,7 +65,7 @@ public class Gravity : MonoBehaviour
         if (target != null)
         {
             // FOLLOW moves the mine toward the target as an instant velocity change each step,
-            // ignoring mass; PULL pushes the target away from the mine.
+            // ignoring mass; PULL pulls the target toward the mine.
             if (gravityType == GRAVITY_TYPE.FOLLOW)
             {
                 Vector3 forceDir = (target.transform.position - transform.position).normalized;
