@@ -152,8 +152,8 @@ public class BasicGlitchDirectives : BasicHeroDirectives
                 // The missile spawns at this object's position and facing, not the vehicle's.
                 GameObject instance = (GameObject)Instantiate(missileProjectile, transform.position, missileProjectile.transform.rotation);
                 instance.transform.forward = transform.forward;
-                HeroTeleportMissile hm = _aiManager.BindDeployable<HeroTeleportMissile>(instance);
-                hm.StartCoroutine(hm.FireMissile(movenode));
+                HeroTeleportMissile missile = _aiManager.BindDeployable<HeroTeleportMissile>(instance);
+                missile.StartCoroutine(missile.FireMissile(movenode));
             }
 
             // The wait applies even when no missile was fired.

@@ -244,8 +244,8 @@ public class BasicHeroDirectives : DirectivePack
                 // vehicle's muzzle.
                 GameObject instance = (GameObject)Instantiate(missileProjectile, this.transform.position, missileProjectile.transform.rotation);
                 instance.transform.forward = this.transform.forward;
-                HeroMissile hm = instance.GetComponent<HeroMissile>();
-                hm.SetPathNormal(path);
+                HeroMissile missile = instance.GetComponent<HeroMissile>();
+                missile.SetPathNormal(path);
             }
                 
             float waitfordirective = 0f;

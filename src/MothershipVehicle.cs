@@ -169,7 +169,7 @@ public class MothershipVehicle : Vehicle {
         // This divides by the full array length, not damagePanelCount, so destroyed slots still
         // count. With 10 slots at 35% health, floor(6.5) = 6 panels are shown, but only the slots
         // that survive can appear.
-        int targetPanelAmount = Mathf.FloorToInt((1 - healthPercentage) * (float)damageObjects.Length);
+        int targetPanelAmount = Mathf.FloorToInt((1 - healthPercentage) * damageObjects.Length);
 
         for(int i = 0; i < damageObjects.Length; i++) {
             GameObject damageObj = damageObjects[i];
